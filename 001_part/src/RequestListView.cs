@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+
+/// <summary>
+/// List view for requests; all behaviour comes from ContainerView.
+/// </summary>
+public class RequestListView : ContainerView {
+}

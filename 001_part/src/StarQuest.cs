@@ -1,0 +1,33 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class StarQuest : Quest
+{
+    public StarQuest(int _number)
+    {
+        targetID = QuestTargetID.STAR;
+        targetNumber = _number;
+    }
+
+    /// <summary>
+    /// Every notification whose id matches counts as one star; info is ignored.
+    /// </summary>
+    public override void onNotify(QuestTargetID id, string info)
+    {
+        bool process = false;
+        if (targetID == id)
+        {
+            process = true;
+        }
+
+        if (process)
+        {
+            OnCollect(1);
+        }
+    }
+
+    public override string GetDescription()
+    {
+        return "Collect " + targetNumber + " stars";
+    }
+}

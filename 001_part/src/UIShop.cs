@@ -1,0 +1,96 @@
+using App42.Services.Shopping;
+using UnityEngine;
+using UnityEngine.UI;
+using App42.Common;
+using UnityEngine.Events;
+using App42.Services.User;
+
+/// <summary>
+/// Coin shop popup. It closes itself once a purchase completes.
+/// </summary>
+public class UIShop : MonoBehaviour
+{
+	// Use this for initialization
+	void Start ()
+	{
+		// The event name must match, spelling included, the string the purchase code raises. This
+		// listener is never removed here.
+		EventManager.StartListening ("IAPBuySucess", OnIAPBuySuccess);
+	}
+	
+	// Update is called once per frame
+	void Update ()
+	{
+	
+	}
+
+	public void OnBuyPopularPack ()
+	{
+		SoundManager.Instance.PlayButtonClick ();
+		// Only the Windows editor grants coins and closes at once. On other platforms the popup
+		// stays open until the success event arrives.
+		if (Application.platform == RuntimePlatform.WindowsEditor) {
+			GameManager.Instance.AddCoin (275);
+			GetComponent<UIPopup> ().Hide ();
+		} else {
+			VelsazoLib.Instance.BuyIAPItem ("com.velsazo.superm3.coinpack3", null);
+		}
+	}
+
+	public void OnBuyBestValuePack ()
+	{
+		SoundManager.Instance.PlayButtonClick ();
+		if (Application.platform == RuntimePlatform.WindowsEditor) {
+			GameManager.Instance.AddCoin (275);
+			GetComponent<UIPopup> ().Hide ();
+		} else {
+			VelsazoLib.Instance.BuyIAPItem ("com.velsazo.superm3.coinpack5", null);
+		}
+	}
+
+	public void OnBuyPack1 ()
+	{
+		SoundManager.Instance.PlayButtonClick ();
+		if (Application.platform == RuntimePlatform.WindowsEditor) {
+			GameManager.Instance.AddCoin (275);
+			GetComponent<UIPopup> ().Hide ();
+		} else {
+			VelsazoLib.Instance.BuyIAPItem ("com.velsazo.superm3.coinpack1", null);
+		}
+	}
+
+	public void OnBuyPack2 ()
+	{
+		SoundManager.Instance.PlayButtonClick ();
+		if (Application.platform == RuntimePlatform.WindowsEditor) {
+			GameManager.Instance.AddCoin (275);
+			GetComponent<UIPopup> ().Hide ();
+		} else {
+			VelsazoLib.Instance.BuyIAPItem ("com.velsazo.superm3.coinpack2", null);
+		}
+	}
+
+	public void OnBuyPack3 ()
+	{
+		SoundManager.Instance.PlayButtonClick ();
+		if (Application.platform == RuntimePlatform.WindowsEditor) {
+			GameManager.Instance.AddCoin (275);
+			GetComponent<UIPopup> ().Hide ();
+		} else {
+			VelsazoLib.Instance.BuyIAPItem ("com.velsazo.superm3.coinpack4", null);
+		}
+	}
+
+	public void OnIAPBuySuccess ()
+	{
+		// Every shop instance hears the event, so only an open one hides.
+		if (gameObject.activeInHierarchy) {
+			GetComponent<UIPopup> ().Hide ();
+		}
+	}
+
+	public void PlayCloseSound ()
+	{
+		SoundManager.Instance.PlayButtonClick ();
+	}
+}
