@@ -492,11 +492,11 @@ public partial class Board : MonoBehaviour
 
                     if (m_DropRule == null)
                     {
-                        GetRandomTile(out type, out color);
+                        GetRandomTile(ref type, ref color);
                     }
                     else
                     {
-                        GetDropTileByRule(out type, out color, m_SpawnerList[k].ID);
+                        GetDropTileByRule(ref type, ref color, m_SpawnerList[k].ID);
                     }
 
                     GameObject tile = SimplePool.Spawn("Tile", Vector3.zero, Quaternion.identity);

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 public partial class Board : MonoBehaviour {
 
 	//------------------------------------------------------------------
-    IEnumerator CheckMatchAndFill(Cell a, Cell b)
+    IEnumerator CheckMatchAndFill(Cell a = null, Cell b = null)
 	{
 		// Four passes share IsSelectedInFomation. Special-making lines claim their cells first,
 		// then squares take what is left, then plain lines. Reordering the passes changes which

@@ -81,7 +81,7 @@ public partial class Board : MonoBehaviour {
 	/// shorter. The formation is valid only with three or more cells and a colour other than -1,
 	/// and the cells of a valid formation are marked as selected.
 	/// </summary>
-	private void GetNoneSquareFormationFromCell(int i, int j, ref Fomation fm, Cell cellA, Cell cellB) {
+	private void GetNoneSquareFormationFromCell(int i, int j, ref Fomation fm, Cell cellA = null, Cell cellB = null) {
 		List<BoardPosition> l = new List<BoardPosition>();
 		List<int> dirmask = new List<int>();
 		List<BoardPosition> newList = new List<BoardPosition>();
@@ -287,7 +287,7 @@ public partial class Board : MonoBehaviour {
 	/// squares whose top-left corner is at most one row and one column back. Cells already selected
 	/// are skipped. fm.m_Color is read here but not assigned.
 	/// </summary>
-	void GetSquareFormationFromCell(int i, int j, ref Fomation fm, Cell cellA, Cell cellB) {
+	void GetSquareFormationFromCell(int i, int j, ref Fomation fm, Cell cellA = null, Cell cellB = null) {
 		List<BoardPosition> temp = new List<BoardPosition>();
 		fm.m_CellList = new List<BoardPosition>();
 		for (int x = i - 1; x <= i; ++x) {

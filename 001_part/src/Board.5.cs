@@ -605,7 +605,7 @@ public partial class Board : MonoBehaviour
         StartCoroutine(DeSpawnAfterSeconds(gs, 4.0f));
     }
 	
-	void InitPooling(LevelInfo li)
+	void InitPooling(LevelInfo li = null)
 	{
 		GameObject g = Resources.Load<GameObject>("Prefab/Score");
 		SimplePool.Preload(g, 10, "Score");

@@ -18,6 +18,7 @@ public enum EditorAction {
 }
 
 public enum LevelTargetType{
+	NONE = 0,
 	ORDER = 0,
 	ICE_CREAM = 1,
 	COOKIE = 2,
@@ -30,6 +31,7 @@ public enum LevelTargetType{
 /// range check cannot cover them.
 /// </summary>
 public enum CellType{
+	EMPTY = 0,
 	CELL_INVALID = 0,
 	CELL_NORMAL = 1,
 	CELL_ICE1 = 2,
@@ -84,5 +86,6 @@ public enum Character{
 	GREEN_HATMAKER = 3,
 	RED_RABBIT = 4,
 	YELLOW_MOUSE = 5,
-	UGLY_FROG = 6
+	UGLY_FROG = 6,
+	JOCKER = 7
 }

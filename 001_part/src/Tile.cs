@@ -375,7 +375,7 @@ public class Tile : MonoBehaviour
 		}
 	}
 
-	public void StartExplode(bool move, Vector3 target, bool playExplosionEffect)
+	public void StartExplode(bool move = false, Vector3 target = default(Vector3), bool playExplosionEffect = true)
 	{
 		// Fairy tiles never explode here. They are handled by OnFairyRelease when they move off
 		// the board with no owner cell.
@@ -1010,7 +1010,7 @@ public class Tile : MonoBehaviour
 		GameManager.Instance.BoardInstance.FishFlying--;
 	}
 
-	public void StartFlyToTarget(Vector3 target, float delay, int orderid)
+	public void StartFlyToTarget(Vector3 target, float delay = 0f, int orderid = -1)
 	{
 		StartCoroutine(FlyToTarget(target, delay, orderid));
 	}
@@ -1152,7 +1152,7 @@ public class Tile : MonoBehaviour
 	/// <summary>
 	/// Both route lists grow together. A true type makes that segment use the wrap ghost.
 	/// </summary>
-	public void AddRoute(Vector3 pos, bool type)
+	public void AddRoute(Vector3 pos, bool type = false)
 	{
 		m_RouteList.Add(pos);
 		m_RouteType.Add(type);

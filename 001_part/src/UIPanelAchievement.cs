@@ -3,7 +3,6 @@ using UnityEngine.UI;
 
 using System.Collections.Generic;
 
-using BestHTTP;
 using SimpleJSON;
 
 /// <summary>

@@ -1,11 +1,8 @@
-using App42.Services.Shopping;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
-using App42.Common;
 using UnityEngine.Events;
-using App42.Services.User;
 
 public class UIStarBar : MonoBehaviour
 {

@@ -1,9 +1,6 @@
-using App42.Services.Shopping;
 using UnityEngine;
 using UnityEngine.UI;
-using App42.Common;
 using UnityEngine.Events;
-using App42.Services.User;
 
 public class UIStartBoost : MonoBehaviour
 {

@@ -1,0 +1,13 @@
+using UnityEngine;
+using System;
+
+/// <summary>
+/// Daily login tracker: remembers the day of the last login.
+/// </summary>
+public class DailyGift
+{
+	public void OnUserLogged()
+	{
+		PlayerPrefs.SetString("LastLoginDay", DateTime.Today.ToString("yyyy-MM-dd"));
+	}
+}

@@ -1,0 +1,6 @@
+public enum FishSize {
+	SQUARE11,
+	SQUARE22,
+	RECT12,
+	RECT23
+}

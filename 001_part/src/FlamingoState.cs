@@ -1,0 +1,5 @@
+public enum FlamingoState {
+	WAITING,
+	EATING,
+	FINISH
+}

@@ -1,0 +1,39 @@
+// Stand-in for the App42 Cloud API SDK (ShepHertz): the user service, with its accounts kept in memory for the run.
+using System.Collections.Generic;
+
+namespace com.shephertz.app42.paas.sdk.csharp.user {
+	public class UserService {
+		private static Dictionary<string, User> m_Users = new Dictionary<string, User>();
+		private static Dictionary<string, string> m_Passwords = new Dictionary<string, string>();
+
+		public void CreateUser(string uName, string pwd, string emailAddress, App42CallBack requestCallback) {
+			if (m_Users.ContainsKey(uName)) {
+				requestCallback.OnException(new App42Exception("The request parameters are invalid. Username '" + uName + "' already exists."));
+				return;
+			}
+			m_Users[uName] = new User(uName, emailAddress);
+			m_Passwords[uName] = pwd;
+			requestCallback.OnSuccess(m_Users[uName].Copy());
+		}
+
+		public void Authenticate(string uName, string pwd, App42CallBack requestCallback) {
+			if (!m_Users.ContainsKey(uName)) {
+				requestCallback.OnException(new App42NotFoundException("User by the name '" + uName + "' does not exist."));
+			} else if (m_Passwords[uName] != pwd) {
+				requestCallback.OnException(new App42Exception("UserName/Password did not match. Authentication Failed."));
+			} else {
+				requestCallback.OnSuccess(m_Users[uName].Copy());
+			}
+		}
+
+		public void CreateOrUpdateProfile(User userObj, App42CallBack requestCallback) {
+			User stored;
+			if (!m_Users.TryGetValue(userObj.m_UserName, out stored)) {
+				requestCallback.OnException(new App42NotFoundException("User by the name '" + userObj.m_UserName + "' does not exist."));
+				return;
+			}
+			stored.SetProfile(userObj.GetProfile() == null ? null : userObj.GetProfile().Copy());
+			requestCallback.OnSuccess(stored.Copy());
+		}
+	}
+}

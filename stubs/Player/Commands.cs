@@ -1,0 +1,165 @@
+// The player's commands: run frames, feed taps, drags and keys, call what a UI button's onClick calls, show
+// the objects of the loaded scenes, list the PlayerPrefs, set the random seed.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+	public static class Commands
+	{
+		static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
+
+		public static void Execute(string line, TextWriter output)
+		{
+			string[] w = line.Trim().Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+			if (w.Length == 0 || w[0].StartsWith("#")) return;
+			try
+			{
+				switch (w[0])
+				{
+					case "frames": Host.Frames(int.Parse(w[1])); break;
+					case "wait": Host.Wait(float.Parse(w[1], Inv)); break;
+					case "tap": Tap(F(w[1]), F(w[2])); break;
+					case "drag": Drag(F(w[1]), F(w[2]), F(w[3]), F(w[4])); break;
+					case "key": Key((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); break;
+					case "call": output.WriteLine(Call(w[1], w[2], w.Length > 3 ? string.Join(" ", w, 3, w.Length - 3) : null)); break;
+					case "show": output.Write(Show(w.Length > 1 ? w[1] : null)); break;
+					case "prefs": foreach (KeyValuePair<string, string> p in PlayerPrefs.All()) output.WriteLine(p.Key + " = " + p.Value); break;
+					case "seed": UnityEngine.Random.InitState(int.Parse(w[1])); break;
+					default: output.WriteLine("unknown command: " + w[0]); break;
+				}
+			}
+			catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException || e is InvalidOperationException)
+			{
+				output.WriteLine("bad command: " + line + " (" + e.Message + ")");
+			}
+		}
+
+		static float F(string s) { return float.Parse(s, Inv); }
+
+		public static void Tap(float x, float y)
+		{
+			Input.SetMouse(new Vector3(x, y, 0), true);
+			Host.Frame();
+			Input.SetMouse(new Vector3(x, y, 0), false);
+			Host.Frame();
+		}
+
+		public static void Drag(float x1, float y1, float x2, float y2)
+		{
+			Input.SetMouse(new Vector3(x1, y1, 0), true);
+			Host.Frame();
+			Input.MoveMouse(new Vector3(x2, y2, 0));
+			Host.Frame();
+			Input.SetMouse(new Vector3(x2, y2, 0), false);
+			Host.Frame();
+		}
+
+		public static void Key(KeyCode key)
+		{
+			Input.SetKey(key, true);
+			Host.Frame();
+			Input.SetKey(key, false);
+			Host.Frame();
+		}
+
+		/// <summary>Finds an object by scene path: a root's name, then children's names separated by '/'.</summary>
+		public static GameObject Find(string path)
+		{
+			string[] parts = path.Split(new[] { '/' }, 2);
+			foreach (GameObject root in Host.Roots())
+			{
+				if (root.name != parts[0]) continue;
+				if (parts.Length == 1) return root;
+				Transform t = root.transform.Find(parts[1]);
+				if (t != null) return t.gameObject;
+			}
+			return null;
+		}
+
+		/// <summary>Does what a UI button's onClick does: calls COMPONENT.METHOD on the object, with one argument.</summary>
+		public static string Call(string path, string target, string arg)
+		{
+			GameObject go = Find(path);
+			if (go == null) return "no object " + path;
+			int dot = target.LastIndexOf('.');
+			if (dot < 0) return "expected COMPONENT.METHOD";
+			string type = target.Substring(0, dot), method = target.Substring(dot + 1);
+			foreach (Component c in go.GetComponents<Component>())
+			{
+				if (c.GetType().Name != type) continue;
+				foreach (MethodInfo m in c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
+				{
+					ParameterInfo[] ps = m.GetParameters();
+					if (m.Name != method || ps.Length != (arg == null ? 0 : 1)) continue;
+					object[] args = arg == null ? null : new[] { Convert.ChangeType(arg, ps[0].ParameterType, Inv) };
+					try { m.Invoke(c, args); }
+					catch (TargetInvocationException e) { Host.LogException(e.InnerException); }
+					return "called " + type + "." + method + (arg == null ? "" : "(" + arg + ")");
+				}
+				return "no method " + method + " on " + type;
+			}
+			return "no component " + type + " on " + path;
+		}
+
+		/// <summary>The active objects under path (or every loaded scene) with what they show.</summary>
+		public static string Show(string path)
+		{
+			StringBuilder sb = new StringBuilder();
+			if (path != null)
+			{
+				GameObject go = Find(path);
+				if (go == null) return "no object " + path + "\n";
+				Show(go, path.Contains("/") ? path.Substring(0, path.LastIndexOf('/') + 1) : "", sb);
+				return sb.ToString();
+			}
+			foreach (GameObject root in Host.Roots())
+				Show(root, "", sb);
+			return sb.ToString();
+		}
+
+		static void Show(GameObject go, string prefix, StringBuilder sb)
+		{
+			if (!go.activeInHierarchy) return;
+			string path = prefix + go.name;
+			Vector3 p = go.transform.position;
+			sb.Append(path).Append(" (").Append(p.x.ToString("0.##", Inv)).Append(", ").Append(p.y.ToString("0.##", Inv)).Append(")");
+			foreach (Component c in go.GetComponents<Component>())
+			{
+				string d = Describe(c);
+				if (d != null) sb.Append(' ').Append(d);
+			}
+			sb.Append('\n');
+			foreach (Transform child in go.transform)
+				Show(child.gameObject, path + "/", sb);
+		}
+
+		static string Describe(Component c)
+		{
+			if (c is Text) return "text=\"" + ((Text)c).text + "\"";
+			if (c is InputField) return "input=\"" + ((InputField)c).text + "\"";
+			if (c is Dropdown) return "dropdown=" + ((Dropdown)c).value;
+			if (c is Image) return ((Image)c).sprite != null ? "image=" + ((Image)c).sprite.name : null;
+			if (c is SpriteRenderer) return ((SpriteRenderer)c).sprite != null ? "sprite=" + ((SpriteRenderer)c).sprite.name : null;
+			if (c is Animator) return ((Animator)c).currentState != null ? "anim=" + ((Animator)c).currentState : null;
+			if (c is SkeletonRenderer) return ((SkeletonRenderer)c).skeleton != null && ((SkeletonRenderer)c).skeleton.SkinName != null ? "skin=" + ((SkeletonRenderer)c).skeleton.SkinName : null;
+			if (c.GetType().Assembly != typeof(GameManager).Assembly) return null;
+			StringBuilder sb = new StringBuilder(c.GetType().Name).Append('{');
+			bool first = true;
+			foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+			{
+				Type t = f.FieldType;
+				if (!(t.IsPrimitive || t.IsEnum || t == typeof(string))) continue;
+				sb.Append(first ? "" : ", ").Append(f.Name).Append('=').Append(Convert.ToString(f.GetValue(c), Inv));
+				first = false;
+			}
+			return sb.Append('}').ToString();
+		}
+	}
+}
