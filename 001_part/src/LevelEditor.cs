@@ -263,8 +263,8 @@ public class LevelEditor : MonoBehaviour {
 		m_Board.ReleaseLevel();
 		// The path is relative to the working directory. With no file, a random 9x9 board is made
 		// and its data copied into m_CurrentLevelInfo, so OnSave writes that board.
-		if(File.Exists("Assets\\Resources\\level\\" + m_CurrentLevel + ".json")) {
-			m_CurrentLevelInfo = LevelInfo.Load("Assets\\Resources\\level\\" + m_CurrentLevel + ".json");
+		if(File.Exists("Assets/Resources/level/" + m_CurrentLevel + ".json")) {
+			m_CurrentLevelInfo = LevelInfo.Load("Assets/Resources/level/" + m_CurrentLevel + ".json");
 			m_Board.CreateBoardFromLevelInfo(m_CurrentLevelInfo);	
 		}
 		else {
@@ -282,7 +282,7 @@ public class LevelEditor : MonoBehaviour {
 		// The board is read back into the level info first, so edits made since loading are
 		// included in the save.
 		m_Board.GetLevelInfo(m_CurrentLevelInfo);
-		m_CurrentLevelInfo.Save("Assets\\Resources\\level\\" + m_CurrentLevel + ".json");
+		m_CurrentLevelInfo.Save("Assets/Resources/level/" + m_CurrentLevel + ".json");
 	}
 
 	private void RefreshLevelText() {
@@ -294,8 +294,8 @@ public class LevelEditor : MonoBehaviour {
 	/// refresh the label, mission page or border.
 	/// </summary>
 	public void LoadLevel(int level) {
-		if(File.Exists("Assets\\Resources\\level\\" + level + ".json")) {
-			m_CurrentLevelInfo = LevelInfo.Load("Assets\\Resources\\level\\" + level + ".json");
+		if(File.Exists("Assets/Resources/level/" + level + ".json")) {
+			m_CurrentLevelInfo = LevelInfo.Load("Assets/Resources/level/" + level + ".json");
 			m_Board.CreateBoardFromLevelInfo(m_CurrentLevelInfo);	
 		}
 		else {

@@ -246,7 +246,7 @@ public class UIEditor : MonoBehaviour {
 			info.m_LevelTarget.m_Star2 = (int)(no_order * Random.Range (3.0f, 4.0f));
 			info.m_LevelTarget.m_Star3 = (int)(no_order * Random.Range (8.0f, 10.0f));
 
-			info.Save ("Assets\\Resources\\level\\" + i + ".json");
+			info.Save ("Assets/Resources/level/" + i + ".json");
 		}
 	}
 

@@ -30,7 +30,7 @@ public class UIShop : MonoBehaviour
 			GameManager.Instance.AddCoin (275);
 			GetComponent<UIPopup> ().Hide ();
 		} else {
-			VelsazoLib.Instance.BuyIAPItem ("com.velsazo.superm3.coinpack3", null);
+			VelsazoLib.Instance.BuyIAPItem ("com.velsazo.superm3.coinpack3", paid => OnBuyAnswer (paid, GlobalConfig.IAP_Pack3));
 		}
 	}
 
@@ -41,7 +41,7 @@ public class UIShop : MonoBehaviour
 			GameManager.Instance.AddCoin (275);
 			GetComponent<UIPopup> ().Hide ();
 		} else {
-			VelsazoLib.Instance.BuyIAPItem ("com.velsazo.superm3.coinpack5", null);
+			VelsazoLib.Instance.BuyIAPItem ("com.velsazo.superm3.coinpack5", paid => OnBuyAnswer (paid, GlobalConfig.IAP_Pack5));
 		}
 	}
 
@@ -52,7 +52,7 @@ public class UIShop : MonoBehaviour
 			GameManager.Instance.AddCoin (275);
 			GetComponent<UIPopup> ().Hide ();
 		} else {
-			VelsazoLib.Instance.BuyIAPItem ("com.velsazo.superm3.coinpack1", null);
+			VelsazoLib.Instance.BuyIAPItem ("com.velsazo.superm3.coinpack1", paid => OnBuyAnswer (paid, GlobalConfig.IAP_Pack1));
 		}
 	}
 
@@ -63,7 +63,7 @@ public class UIShop : MonoBehaviour
 			GameManager.Instance.AddCoin (275);
 			GetComponent<UIPopup> ().Hide ();
 		} else {
-			VelsazoLib.Instance.BuyIAPItem ("com.velsazo.superm3.coinpack2", null);
+			VelsazoLib.Instance.BuyIAPItem ("com.velsazo.superm3.coinpack2", paid => OnBuyAnswer (paid, GlobalConfig.IAP_Pack2));
 		}
 	}
 
@@ -74,7 +74,17 @@ public class UIShop : MonoBehaviour
 			GameManager.Instance.AddCoin (275);
 			GetComponent<UIPopup> ().Hide ();
 		} else {
-			VelsazoLib.Instance.BuyIAPItem ("com.velsazo.superm3.coinpack4", null);
+			VelsazoLib.Instance.BuyIAPItem ("com.velsazo.superm3.coinpack4", paid => OnBuyAnswer (paid, GlobalConfig.IAP_Pack4));
+		}
+	}
+
+	// A paid pack adds its coins and raises the success event, which closes the shop.
+	void OnBuyAnswer (bool paid, int coins)
+	{
+		if (paid) {
+			GameManager.Instance.AddCoin (coins);
+			EventTracker.Instance.BuyGold (coins, GameManager.Instance.GetCoin ());
+			EventManager.TriggerEvent ("IAPBuySucess");
 		}
 	}
 
