@@ -6,6 +6,8 @@ namespace Player
 	{
 		static void TestScene()
 		{
+			Managers();
+			Build.Go("TestScene", null, typeof(global::TestScene));
 		}
 	}
 }
