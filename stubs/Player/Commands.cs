@@ -29,6 +29,7 @@ namespace Player
 					case "drag": Drag(F(w[1]), F(w[2]), F(w[3]), F(w[4])); break;
 					case "key": Key((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); break;
 					case "call": output.WriteLine(Call(w[1], w[2], w.Length > 3 ? string.Join(" ", w, 3, w.Length - 3) : null)); break;
+					case "type": output.WriteLine(Type(w[1], w.Length > 2 ? string.Join(" ", w, 2, w.Length - 2) : "")); break;
 					case "show": output.Write(Show(w.Length > 1 ? w[1] : null)); break;
 					case "prefs": foreach (KeyValuePair<string, string> p in PlayerPrefs.All()) output.WriteLine(p.Key + " = " + p.Value); break;
 					case "seed": UnityEngine.Random.InitState(int.Parse(w[1])); break;
@@ -106,6 +107,19 @@ namespace Player
 				return "no method " + method + " on " + type;
 			}
 			return "no component " + type + " on " + path;
+		}
+
+		/// <summary>What typing into an input field (or picking a dropdown entry) leaves in it; the field's
+		/// end-edit or value-changed handler is then a `call`.</summary>
+		public static string Type(string path, string text)
+		{
+			GameObject go = Find(path);
+			InputField input = go != null ? go.GetComponent<InputField>() : null;
+			Dropdown dropdown = go != null ? go.GetComponent<Dropdown>() : null;
+			if (input != null) input.text = text;
+			else if (dropdown != null) dropdown.value = int.Parse(text, Inv);
+			else return "no input field or dropdown at " + path;
+			return "typed " + text;
 		}
 
 		/// <summary>The active objects under path (or every loaded scene) with what they show.</summary>
