@@ -183,10 +183,10 @@ public partial class Board : MonoBehaviour {
         {
             GameManager.Instance.DeduceLives();
 
-            LoadLevel(Refrigerator.Instance.LevelToPlay);
-            RefreshBoardBorder();
             m_CurrentLevel = Refrigerator.Instance.LevelToPlay;
             GameManager.Instance.OnLevelPlay(m_CurrentLevel);
+            LoadLevel(Refrigerator.Instance.LevelToPlay);
+            RefreshBoardBorder();
             EventTracker.Instance.PlayLevel(m_CurrentLevel, GameManager.Instance.GetLevelTryCount(m_CurrentLevel));
         }
         else

@@ -38,7 +38,10 @@ public class BossMode : MonoBehaviour {
 
 	void Start () 
 	{
-
+		// The board is built by now: the counters start from its jelly cells.
+		m_GreenLeft = GameManager.Instance.BoardInstance.GetGreenJellyLeft ();
+		m_RedLeft = GameManager.Instance.BoardInstance.GetRedJellyLeft ();
+		RefreshText ();
 	}
 
 	private void Setup ()
@@ -82,6 +85,8 @@ public class BossMode : MonoBehaviour {
 
 	private void RefreshText ()
 	{
+		m_GreenLeftText.text = m_GreenLeft.ToString ();
+		m_RedLeftText.text = m_RedLeft.ToString ();
 		if (m_TextOrderLeft != null)
 		{
 			m_TextOrderLeft.SetText ((m_Target - m_Cracked).ToString());

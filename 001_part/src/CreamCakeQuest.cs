@@ -5,7 +5,7 @@ public class CreamCakeQuest : Quest
 {
     public CreamCakeQuest(int _number)
     {
-        targetID = QuestTargetID.CHESHIRE;
+        targetID = QuestTargetID.CREAMCAKE;
         targetNumber = _number;
     }
 

@@ -188,6 +188,7 @@ public class ProfileManager : MonoBehaviour {
 
 	private IEnumerator SyncData()
 	{
+		m_LocalProfile.LoadLocalProfile();
 		m_LocalProfile.m_FacebookID = Facebook.Unity.AccessToken.CurrentAccessToken.UserId;
 		yield return StartCoroutine(GetProfileFromCloud());
 		

@@ -27,7 +27,6 @@ public class QuestManager
             q.claimed = (bool)d["claimed"];
             m_QuestList.Add(q);
         }
-        CheckToAddNewQuest();
     }
 
     /// <summary>
@@ -43,11 +42,17 @@ public class QuestManager
         m_QuestList.Add(new CandyQuest(UnityEngine.Random.Range(0, 6), 50));
         m_QuestList.Add(new StarQuest(5));
         m_QuestList.Add(new ButterFlyQuest(5));
+        // One quest for each target the level modes feed, so that their counters move too.
+        m_QuestList.Add(new CookieQuest(20));
+        m_QuestList.Add(new FishQuest(5));
+        m_QuestList.Add(new FriendQuest(3));
+        m_QuestList.Add(new CheshireQuest(1));
+        m_QuestList.Add(new CreamCakeQuest(5));
         PlayerPrefs.SetString("QuestDay", today);
         Save();
     }
 
-    private void Save()
+    public void Save()
     {
         JsonData list = new JsonData();
         list.SetJsonType(JsonType.Array);

@@ -110,7 +110,7 @@ public class UIPanelAchievement : MonoBehaviour
             int size = questManager.m_QuestList.Count;
             for(int i = 0; i < size; ++i)
             {
-                m_RequestList[i].GetComponent<UIAchievement>().SetQuest(questManager.m_QuestList[i]);
+                m_RequestList[i].GetComponent<UIAchievement>().Refresh();
             }
         }
         else

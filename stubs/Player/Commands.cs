@@ -25,7 +25,7 @@ namespace Player
 				{
 					case "frames": Host.Frames(int.Parse(w[1])); break;
 					case "wait": Host.Wait(float.Parse(w[1], Inv)); break;
-					case "tap": Tap(F(w[1]), F(w[2])); break;
+					case "tap": Tap(F(w[1]), F(w[2]), w.Length > 3 ? int.Parse(w[3]) : 0); break;
 					case "drag": Drag(F(w[1]), F(w[2]), F(w[3]), F(w[4])); break;
 					case "key": Key((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); break;
 					case "call": output.WriteLine(Call(w[1], w[2], w.Length > 3 ? string.Join(" ", w, 3, w.Length - 3) : null)); break;
@@ -44,11 +44,11 @@ namespace Player
 
 		static float F(string s) { return float.Parse(s, Inv); }
 
-		public static void Tap(float x, float y)
+		public static void Tap(float x, float y, int button = 0)
 		{
-			Input.SetMouse(new Vector3(x, y, 0), true);
+			Input.SetMouse(new Vector3(x, y, 0), true, button);
 			Host.Frame();
-			Input.SetMouse(new Vector3(x, y, 0), false);
+			Input.SetMouse(new Vector3(x, y, 0), false, button);
 			Host.Frame();
 		}
 

@@ -33,6 +33,7 @@ namespace Player
 			sound.m_SoundSource = Build.Go("Sounds", root, typeof(AudioSource)).GetComponent<AudioSource>();
 			foreach (System.Reflection.FieldInfo f in typeof(SoundManager).GetFields())
 				if (f.FieldType == typeof(AudioClip)) f.SetValue(sound, new AudioClip(f.Name.Substring(2)));
+			root.GetComponent<ProfileManager>().m_FBLoadingPrefab = UiPrefab("FBLoading", go => { }, typeof(UIPopup));
 		}
 	}
 }

@@ -26,11 +26,12 @@ namespace Game.Tests
 			Program.Boot(scene, level, DataPath);
 		}
 
-		static string FindRoot()
+		// The build output may be outside the repository (--artifacts-path): then this file's own folder is the start.
+		static string FindRoot([System.Runtime.CompilerServices.CallerFilePath] string source = null)
 		{
 			string dir = AppContext.BaseDirectory;
-			while (!File.Exists(Path.Combine(dir, "Game.sln"))) dir = Path.GetDirectoryName(dir);
-			return dir;
+			while (dir != null && !File.Exists(Path.Combine(dir, "Game.sln"))) dir = Path.GetDirectoryName(dir);
+			return dir ?? Path.GetFullPath(Path.Combine(Path.GetDirectoryName(source), "..", ".."));
 		}
 
 		public string Do(string commands)

@@ -7,5 +7,11 @@ namespace com.shephertz.app42.paas.sdk.csharp {
 		public static user.UserService BuildUserService() { return new user.UserService(); }
 
 		public static storage.StorageService BuildStorageService() { return new storage.StorageService(); }
+
+		// A fresh service, no users or documents, for the next run in this process (called by Host.Reset).
+		internal static void ResetService() {
+			user.UserService.ResetService();
+			storage.StorageService.ResetService();
+		}
 	}
 }

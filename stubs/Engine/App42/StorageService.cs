@@ -7,6 +7,8 @@ namespace com.shephertz.app42.paas.sdk.csharp.storage {
 	public class StorageService {
 		private static Dictionary<string, List<string>> m_Collections = new Dictionary<string, List<string>>();
 
+		internal static void ResetService() { m_Collections.Clear(); }
+
 		public void FindDocumentByKeyValue(string dbName, string collectionName, string key, string value, App42CallBack requestCallback) {
 			List<string> found = Collection(dbName, collectionName).FindAll(d => Matches(d, key, value));
 			if (found.Count == 0) {

@@ -6,6 +6,11 @@ namespace com.shephertz.app42.paas.sdk.csharp.user {
 		private static Dictionary<string, User> m_Users = new Dictionary<string, User>();
 		private static Dictionary<string, string> m_Passwords = new Dictionary<string, string>();
 
+		internal static void ResetService() {
+			m_Users.Clear();
+			m_Passwords.Clear();
+		}
+
 		public void CreateUser(string uName, string pwd, string emailAddress, App42CallBack requestCallback) {
 			if (m_Users.ContainsKey(uName)) {
 				requestCallback.OnException(new App42Exception("The request parameters are invalid. Username '" + uName + "' already exists."));

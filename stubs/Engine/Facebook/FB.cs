@@ -4,7 +4,7 @@
 // { "id": "100", "first_name": "Ann", "last_name": "Lee",
 //   "friends": [ { "id": "101", "name": "Bob Ray", "picture": "https://example.com/101.png", "installed": true } ],
 //   "apprequests": [ { "id": "900", "from": { "id": "101", "name": "Bob Ray" }, "data": "SendLive", "message": "Have a life" } ] }
-// Without the variable or the file, login answers cancelled. Changes (deleted or sent requests) stay in memory.
+// Login answers on the next frame; without the variable or the file, it answers cancelled. Changes (deleted or sent requests) stay in memory.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -27,7 +27,12 @@ namespace Facebook.Unity {
 		// App-activation analytics event: nothing to record here.
 		public static void ActivateApp() { }
 
+		// The login dialog answers on a later frame, as the SDK's does.
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback) {
+			FBDialog.Open(() => LogIn(permissions, callback));
+		}
+
+		private static void LogIn(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback) {
 			string file = Environment.GetEnvironmentVariable("FB_ACCOUNT_FILE");
 			FBResult result = new FBResult();
 			if (string.IsNullOrEmpty(file) || !File.Exists(file)) {
@@ -39,6 +44,13 @@ namespace Facebook.Unity {
 				result.RawResult = new JsonObject { ["user_id"] = AccessToken.CurrentAccessToken.UserId, ["granted_permissions"] = string.Join(",", permissions) }.ToJsonString();
 			}
 			if (callback != null) callback(result);
+		}
+
+		// A fresh service for the next run in this process (called by Host.Reset).
+		internal static void ResetService() {
+			LogOut();
+			IsInitialized = false;
+			m_SentCount = 0;
 		}
 
 		public static void LogOut() {
@@ -125,5 +137,26 @@ namespace Facebook.Unity {
 		}
 
 		private static string Str(JsonNode n) { return n == null ? null : n.ToString(); }
+	}
+
+	// A hidden object that answers an open dialog in its next Update.
+	internal class FBDialog : MonoBehaviour {
+		private static FBDialog m_Runner;
+		private Action m_Answer;
+
+		internal static void Open(Action answer) {
+			if (m_Runner == null) {
+				GameObject go = new GameObject("~FBDialog");
+				m_Runner = go.AddComponent<FBDialog>();
+				DontDestroyOnLoad(go);
+			}
+			m_Runner.m_Answer = answer;
+		}
+
+		void Update() {
+			Action answer = m_Answer;
+			m_Answer = null;
+			if (answer != null) answer();
+		}
 	}
 }

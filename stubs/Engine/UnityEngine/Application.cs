@@ -27,19 +27,21 @@ namespace UnityEngine
 	{
 		static Vector3 s_MousePosition;
 		static bool s_MouseHeld, s_MouseDown, s_MouseUp;
+		static int s_Button;
 		static readonly HashSet<KeyCode> s_KeysDown = new HashSet<KeyCode>(), s_KeysUp = new HashSet<KeyCode>();
 
 		public static Vector3 mousePosition { get { return s_MousePosition; } }
-		public static bool GetMouseButtonDown(int button) { return button == 0 && s_MouseDown; }
-		public static bool GetMouseButtonUp(int button) { return button == 0 && s_MouseUp; }
-		public static bool GetMouseButton(int button) { return button == 0 && s_MouseHeld; }
+		public static bool GetMouseButtonDown(int button) { return button == s_Button && s_MouseDown; }
+		public static bool GetMouseButtonUp(int button) { return button == s_Button && s_MouseUp; }
+		public static bool GetMouseButton(int button) { return button == s_Button && s_MouseHeld; }
 		public static bool GetKeyDown(KeyCode key) { return s_KeysDown.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return s_KeysUp.Contains(key); }
 
-		/// <summary>Host input: the left button goes down (or up) at this screen position for the next frame.</summary>
-		public static void SetMouse(Vector3 position, bool down)
+		/// <summary>Host input: a button (0 left, 1 right, 2 middle) goes down (or up) at this screen position for the next frame.</summary>
+		public static void SetMouse(Vector3 position, bool down, int button = 0)
 		{
 			s_MousePosition = position;
+			s_Button = button;
 			if (down) { s_MouseDown = true; s_MouseHeld = true; }
 			else { s_MouseUp = true; s_MouseHeld = false; }
 		}

@@ -42,6 +42,8 @@ namespace UnityEngine
 			Application.s_PersistentDataPath = persistentDataPath;
 			ErrorCount = 0;
 			BuildingAssets = false;
+			Facebook.Unity.FB.ResetService();
+			com.shephertz.app42.paas.sdk.csharp.App42API.ResetService();
 		}
 
 		// ---------------------------------------------------------------- object placement and life cycle
