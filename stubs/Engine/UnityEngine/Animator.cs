@@ -57,9 +57,7 @@ namespace UnityEngine
 	public struct AnimatorStateInfo
 	{
 		internal string m_Name;
-		internal float m_NormalizedTime;
 		public bool IsName(string name) { return m_Name == name; }
-		public float normalizedTime { get { return m_NormalizedTime; } }
 	}
 
 	public class Animator : Behaviour
@@ -116,13 +114,11 @@ namespace UnityEngine
 		public void ResetTrigger(string name) { m_Triggers.Remove(name); }
 		public void SetBool(string name, bool value) { m_Params[name] = value ? 1 : 0; }
 		public void SetInteger(string name, int value) { m_Params[name] = value; }
-		public int GetInteger(string name) { int v; return m_Params.TryGetValue(name, out v) ? v : 0; }
-		public bool GetBool(string name) { return GetInteger(name) != 0; }
+		int GetInteger(string name) { int v; return m_Params.TryGetValue(name, out v) ? v : 0; }
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
-			RuntimeAnimatorController.State s = Data(State);
-			return new AnimatorStateInfo { m_Name = State, m_NormalizedTime = s != null && s.length > 0 ? m_Time / s.length : 1f };
+			return new AnimatorStateInfo { m_Name = State };
 		}
 
 		/// <summary>The current state's name, for the player's `show`.</summary>

@@ -14,14 +14,13 @@ namespace UnityEngine
 		static int s_FrameCount;
 		public static float time { get { return s_Time; } }
 		public static float deltaTime { get { return s_DeltaTime; } }
-		public static float unscaledDeltaTime { get { return Host.FrameTime; } }
 		public static float timeScale { get { return s_TimeScale; } set { s_TimeScale = value; } }
 		public static int frameCount { get { return s_FrameCount; } }
 		internal static void Advance() { s_FrameCount++; s_DeltaTime = Host.FrameTime * s_TimeScale; s_Time += s_DeltaTime; }
 		internal static void ResetTime() { s_Time = 0; s_DeltaTime = 0; s_TimeScale = 1f; s_FrameCount = 0; }
 	}
 
-	public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32 }
+	public enum KeyCode { Space = 32 }
 
 	public static class Input
 	{
@@ -33,7 +32,6 @@ namespace UnityEngine
 		public static Vector3 mousePosition { get { return s_MousePosition; } }
 		public static bool GetMouseButtonDown(int button) { return button == s_Button && s_MouseDown; }
 		public static bool GetMouseButtonUp(int button) { return button == s_Button && s_MouseUp; }
-		public static bool GetMouseButton(int button) { return button == s_Button && s_MouseHeld; }
 		public static bool GetKeyDown(KeyCode key) { return s_KeysDown.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return s_KeysUp.Contains(key); }
 
@@ -56,12 +54,11 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Console.Out.WriteLine(message); }
-		public static void LogWarning(object message) { Console.Out.WriteLine("Warning: " + message); }
 		public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
 		public static void LogException(Exception e) { Host.LogException(e); }
 	}
 
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+	public enum RuntimePlatform { WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
 	public static class Application
 	{
@@ -126,11 +123,6 @@ namespace UnityEngine
 			JsonElement v;
 			return Prefs.TryGetValue(key, out v) && v.ValueKind == JsonValueKind.Number ? (int)v.GetDouble() : defaultValue;
 		}
-		public static float GetFloat(string key, float defaultValue = 0f)
-		{
-			JsonElement v;
-			return Prefs.TryGetValue(key, out v) && v.ValueKind == JsonValueKind.Number ? (float)v.GetDouble() : defaultValue;
-		}
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue)
 		{
@@ -138,11 +130,8 @@ namespace UnityEngine
 			return Prefs.TryGetValue(key, out v) && v.ValueKind == JsonValueKind.String ? v.GetString() : defaultValue;
 		}
 		public static void SetInt(string key, int value) { Prefs[key] = JsonSerializer.SerializeToElement(value); }
-		public static void SetFloat(string key, float value) { Prefs[key] = JsonSerializer.SerializeToElement(value); }
 		public static void SetString(string key, string value) { Prefs[key] = JsonSerializer.SerializeToElement(value); }
 		public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
-		public static void DeleteKey(string key) { Prefs.Remove(key); }
-		public static void DeleteAll() { Prefs.Clear(); }
 		public static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(Prefs, new JsonSerializerOptions { WriteIndented = true })); }
 
 		/// <summary>All keys and values, for the player's `prefs` command.</summary>

@@ -10,9 +10,6 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class SerializeField : Attribute { }
 
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class HideInInspector : Attribute { }
-
 	public class Object
 	{
 		[NonSerialized] internal bool m_Destroyed;
@@ -35,13 +32,9 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original) { return Host.Instantiate(original, null, null, null); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Host.Instantiate(original, position, rotation, null); }
-		public static Object Instantiate(Object original, Transform parent) { return Host.Instantiate(original, null, null, parent); }
-		public static T Instantiate<T>(T original) where T : Object { return (T)Host.Instantiate(original, null, null, null); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Host.Instantiate(original, position, rotation, null); }
 
 		public static void Destroy(Object obj) { Host.Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t) { Host.Destroy(obj, t); }
-		public static void DestroyImmediate(Object obj) { Host.DestroyNow(obj); }
 		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Host.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object target) { Host.DontDestroyOnLoad(target); }
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
@@ -56,10 +49,7 @@ namespace UnityEngine
 		public GameObject gameObject { get { return m_GameObject; } }
 		public Transform transform { get { return m_GameObject.transform; } }
 		public override string name { get { return m_GameObject.name; } set { m_GameObject.name = value; } }
-		public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
-		public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
 
 		// Called by Host when the component starts or stops counting as enabled in an active object.
 		internal virtual void EngineEnabled(bool on) { }
@@ -75,7 +65,6 @@ namespace UnityEngine
 			get { return m_Enabled; }
 			set { if (m_Enabled == value) return; m_Enabled = value; Host.Refresh(this); }
 		}
-		public bool isActiveAndEnabled { get { return m_Enabled && m_GameObject.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -83,8 +72,6 @@ namespace UnityEngine
 		[NonSerialized] internal bool m_Started;
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartCoroutine(this, routine); }
-		public void StopAllCoroutines() { Host.StopCoroutines(this); }
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public sealed class GameObject : Object
@@ -97,7 +84,6 @@ namespace UnityEngine
 
 		public string tag = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name, params Type[] components)
 		{
 			this.name = name;
@@ -165,17 +151,6 @@ namespace UnityEngine
 			foreach (Component c in m_Components)
 				if (c is T && !c.m_Destroyed) list.Add((T)(object)c);
 			return list.ToArray();
-		}
-		public T GetComponentInChildren<T>()
-		{
-			T t = GetComponent<T>();
-			if (t != null) return t;
-			foreach (Transform child in m_Transform.m_Children)
-			{
-				t = child.m_GameObject.GetComponentInChildren<T>();
-				if (t != null) return t;
-			}
-			return default(T);
 		}
 	}
 }

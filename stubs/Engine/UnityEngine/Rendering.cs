@@ -14,21 +14,18 @@ namespace UnityEngine
 		[SerializeField] bool m_Enabled = true;
 		[SerializeField] Material m_Material;
 		public int sortingOrder;
-		public string sortingLayerName = "Default";
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 		public Material material
 		{
-			get { if (m_Material == null) m_Material = new Material(); return m_Material; }
+			get { if (m_Material == null) m_Material = new Material("Default-Material"); return m_Material; }
 			set { m_Material = value; }
 		}
-		public Material sharedMaterial { get { return m_Material; } set { m_Material = value; } }
 	}
 
 	public class SpriteRenderer : Renderer
 	{
 		public Sprite sprite;
 		public bool flipX, flipY;
-		public Color color = Color.white;
 	}
 
 	public class MeshRenderer : Renderer { }
@@ -36,16 +33,15 @@ namespace UnityEngine
 	public class Sprite : Object
 	{
 		public Texture2D texture;
-		public Rect rect;
 		public Sprite(string name) { this.name = name; }
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
 		{
-			return new Sprite(texture != null ? texture.name : "sprite") { texture = texture, rect = rect };
+			return new Sprite(texture != null ? texture.name : "sprite") { texture = texture };
 		}
 	}
 
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum TextureFormat { RGBA32 = 4, ARGB32 = 5 }
 
 	public class Texture : Object
 	{
@@ -112,30 +108,24 @@ namespace UnityEngine
 	public class Shader : Object
 	{
 		public Shader(string name) { this.name = name; }
-		public static Shader Find(string name) { return new Shader(name); }
 	}
 
 	public class Material : Object
 	{
 		public Color color = Color.white;
 		public Shader shader;
-		public Material() { name = "Default-Material"; }
 		public Material(string name) { this.name = name; }
 	}
 
 	public class ParticleSystem : Component
 	{
 		public Color startColor = Color.white;
-		public bool isPlaying;
-		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
 	}
 
 	public class Camera : Behaviour
 	{
 		internal static readonly List<Camera> s_Cameras = new List<Camera>();
 		public float orthographicSize = 5f;
-		public bool orthographic = true;
 
 		public static Camera main { get { return s_Cameras.Count > 0 ? s_Cameras[0] : null; } }
 		internal override void EngineEnabled(bool on) { if (on) s_Cameras.Add(this); else s_Cameras.Remove(this); }

@@ -144,17 +144,12 @@ namespace UnityEngine.SceneManagement
 		internal SceneData m_Data;
 		public string name { get { return m_Data != null ? m_Data.m_Name : null; } }
 		public bool isLoaded { get { return m_Data != null && m_Data.m_Loaded; } }
-		public bool IsValid() { return m_Data != null; }
-		/// <summary>The scene's root objects, as in Unity.</summary>
-		public GameObject[] GetRootGameObjects() { return m_Data != null ? m_Data.m_Roots.FindAll(g => g).ToArray() : new GameObject[0]; }
 	}
 
 	public static class SceneManager
 	{
 		public static Scene GetActiveScene() { return new Scene { m_Data = SceneData.s_Active }; }
 		public static Scene GetSceneByName(string name) { return new Scene { m_Data = SceneData.Find(name) }; }
-		public static int sceneCount { get { return SceneData.s_Loaded.Count; } }
-		public static Scene GetSceneAt(int index) { return new Scene { m_Data = SceneData.s_Loaded[index] }; }
 
 		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
 		public static void LoadScene(string sceneName, LoadSceneMode mode) { SceneData.Request(sceneName, mode, false); }

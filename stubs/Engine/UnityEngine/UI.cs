@@ -6,7 +6,6 @@ using System.Collections.Generic;
 namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
-	public delegate void UnityAction<T0>(T0 arg0);
 
 	public abstract class UnityEventBase { }
 
@@ -15,7 +14,6 @@ namespace UnityEngine.Events
 		readonly List<UnityAction> m_Calls = new List<UnityAction>();
 		public void AddListener(UnityAction call) { m_Calls.Add(call); }
 		public void RemoveListener(UnityAction call) { m_Calls.Remove(call); }
-		public void RemoveAllListeners() { m_Calls.Clear(); }
 		public void Invoke() { foreach (UnityAction a in m_Calls.ToArray()) a(); }
 	}
 }
@@ -36,10 +34,7 @@ namespace UnityEngine.EventSystems
 
 namespace UnityEngine.UI
 {
-	public abstract class Graphic : EventSystems.UIBehaviour
-	{
-		public Color color = Color.white;
-	}
+	public abstract class Graphic : EventSystems.UIBehaviour { }
 
 	public abstract class MaskableGraphic : Graphic { }
 
@@ -51,19 +46,12 @@ namespace UnityEngine.UI
 	public class Image : MaskableGraphic
 	{
 		public Sprite sprite;
-		public float fillAmount = 1f;
 		public void SetNativeSize() { }
 	}
 
-	public class Selectable : EventSystems.UIBehaviour
-	{
-		public bool interactable = true;
-	}
+	public class Selectable : EventSystems.UIBehaviour { }
 
-	public class Button : Selectable
-	{
-		public Events.UnityEvent onClick = new Events.UnityEvent();
-	}
+	public class Button : Selectable { }
 
 	public class InputField : Selectable
 	{
