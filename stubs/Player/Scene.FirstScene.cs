@@ -1,3 +1,5 @@
+// The scene FirstScene, built in code as Unity would load it from its scene file:
+// the persistent managers, the loading bar, Play and Facebook.
 using UnityEngine;
 using UnityEngine.UI;
 

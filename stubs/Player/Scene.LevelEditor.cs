@@ -1,3 +1,5 @@
+// The scene LevelEditor, built in code as Unity would load it from its scene file:
+// the level editor: an editor board and its mission page.
 using UnityEngine;
 using UnityEngine.UI;
 

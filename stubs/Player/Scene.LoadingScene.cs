@@ -1,3 +1,5 @@
+// The scene LoadingScene, built in code as Unity would load it from its scene file:
+// the loading screen between the map and a level.
 using UnityEngine;
 using UnityEngine.UI;
 

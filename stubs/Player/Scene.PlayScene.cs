@@ -1,3 +1,5 @@
+// The scene PlayScene, built in code as Unity would load it from its scene file:
+// the level: board, mission, HUD, tutorial and popups.
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

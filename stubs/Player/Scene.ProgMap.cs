@@ -1,3 +1,5 @@
+// The scene ProgMap, built in code as Unity would load it from its scene file:
+// the progress map: level buttons, lives, coins and the map's popups.
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,3 +1,4 @@
+// The scene TestScene, built in code as Unity would load it from its scene file: the test scene of the FxCookie effect.
 using UnityEngine;
 
 namespace Player
