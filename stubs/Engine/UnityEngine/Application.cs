@@ -25,7 +25,7 @@ namespace UnityEngine
 	public static class Input
 	{
 		static Vector3 s_MousePosition;
-		static bool s_MouseHeld, s_MouseDown, s_MouseUp;
+		static bool s_MouseDown, s_MouseUp;
 		static int s_Button;
 		static readonly HashSet<KeyCode> s_KeysDown = new HashSet<KeyCode>(), s_KeysUp = new HashSet<KeyCode>();
 
@@ -40,15 +40,15 @@ namespace UnityEngine
 		{
 			s_MousePosition = position;
 			s_Button = button;
-			if (down) { s_MouseDown = true; s_MouseHeld = true; }
-			else { s_MouseUp = true; s_MouseHeld = false; }
+			if (down) s_MouseDown = true;
+			else s_MouseUp = true;
 		}
 		public static void MoveMouse(Vector3 position) { s_MousePosition = position; }
 		/// <summary>Host input: a key is pressed this frame and released the next.</summary>
 		public static void SetKey(KeyCode key, bool down) { (down ? s_KeysDown : s_KeysUp).Add(key); }
 
 		internal static void EndFrame() { s_MouseDown = s_MouseUp = false; s_KeysDown.Clear(); s_KeysUp.Clear(); }
-		internal static void ResetInput() { EndFrame(); s_MouseHeld = false; s_MousePosition = Vector3.zero; }
+		internal static void ResetInput() { EndFrame(); s_MousePosition = Vector3.zero; }
 	}
 
 	public static class Debug
