@@ -45,6 +45,12 @@ public class SoundManager : Singleton<SoundManager> {
 	public AudioClip m_WinEffect;
 	public AudioClip m_Wrapped;
 
+	// A setting changed while music plays takes effect at once.
+	void Update() {
+		m_MusicSource.mute = GameManager.Instance.GetMusicState() != 1;
+		m_SoundSource.mute = GameManager.Instance.GetSoundState() != 1;
+	}
+
 	public void PlayMainMenuBG() {
 		if (GameManager.Instance.GetMusicState() != 1) return;
 		m_MusicSource.clip = m_MainMenuBG;

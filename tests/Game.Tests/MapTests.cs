@@ -283,7 +283,8 @@ namespace Game.Tests
 				game.Do("frames 2");
 				Assert.True(SoundManager.Instance.m_MusicSource.isPlaying);
 				Assert.Equal("OpenSound", SoundManager.Instance.m_SoundSource.lastPlayed.name);
-				game.Do("call GameManager GameManager.SetSoundState 0\ncall GameManager GameManager.SetMusicState 0");
+				game.Do("call GameManager GameManager.SetSoundState 0\ncall GameManager GameManager.SetMusicState 0\nframes 1");
+				Assert.True(SoundManager.Instance.m_MusicSource.mute);
 				Host.Quit();
 				game.Start("FirstScene");
 				game.Do("frames 140\ncall Title FirstScene.OnPlay\nwait 0.6\ntap -2 0");
