@@ -80,13 +80,14 @@ namespace Player
 		}
 
 		/// <summary>The ask-for-lives popup (UIAskForLives), shown when a level is opened with no lives.</summary>
-		static UIPopup AskForLivesPopup(GameObject parent)
+		static UIPopup AskForLivesPopup(GameObject parent, UIPopup shop)
 		{
 			GameObject go = Popup("AskForLives", parent, typeof(UIAskForLives));
 			UIAskForLives ask = go.GetComponent<UIAskForLives>();
 			ask.m_LivesText = Label("Lives", go);
 			ask.m_TimerText = Label("Timer", go);
 			ask.m_PriceText = Label("Price", go);
+			ask.m_ShopPopup = shop;
 			return go.GetComponent<UIPopup>();
 		}
 

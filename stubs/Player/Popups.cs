@@ -64,7 +64,7 @@ namespace Player
 				boost.m_BoostPopup = booster;
 				boost.m_ShopPopup = shop;
 			}
-			info.m_BuyLifePopup = AskForLivesPopup(parent);
+			info.m_BuyLifePopup = AskForLivesPopup(parent, shop);
 			info.m_InvitePopup = FriendsPopup(parent);
 			booster.GetComponent<UIPanelBooster>().m_UILevelInfo = info;
 			return info;

@@ -194,6 +194,29 @@ namespace Game.Tests
 			}
 		}
 
+		// Buying lives: with 100 coins the refill takes them all and fills the lives; with 50 it opens the shop instead.
+		[Fact]
+		public void BuyingLivesFillsThemForItsPriceOrOpensTheShop()
+		{
+			using (GameRun game = new GameRun("ProgMap"))
+			{
+				PlayerPrefs.SetInt("Lives", 0);
+				game.Do("frames 10\ntap -2 0\ncall Canvas/LevelInfo UILevelInfo.OnPlay\nframes 2\ncall Canvas/AskForLives UIAskForLives.OnBuy\nframes 2");
+				Assert.Equal(5, GameManager.Instance.GetLives());
+				Assert.Equal(0, GameManager.Instance.GetCoin());
+				Assert.False(Active("Canvas/AskForLives") || Active("Canvas/Shop"));
+
+				game.Start("ProgMap");
+				PlayerPrefs.SetInt("Lives", 0);
+				PlayerPrefs.SetInt("Coin", 50);
+				game.Do("frames 10\ntap -2 0\ncall Canvas/LevelInfo UILevelInfo.OnPlay\nframes 2\ncall Canvas/AskForLives UIAskForLives.OnBuy\nframes 2");
+				Assert.True(Active("Canvas/Shop"));
+				Assert.Equal(0, GameManager.Instance.GetLives());
+				Assert.Equal(50, GameManager.Instance.GetCoin());
+				Assert.Equal(0, Host.ErrorCount);
+			}
+		}
+
 		// Shop: an unpaid answer adds nothing and the shop stays open; a paid one adds the pack's coins and closes it.
 		[Fact]
 		public void ShopAddsAPacksCoinsOnlyWhenPaid()
