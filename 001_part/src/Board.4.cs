@@ -71,7 +71,6 @@ public partial class Board : MonoBehaviour {
 		for (int i = 3; i < fm.m_CellList.Count; ++i) {
 			score += ScoreConfig.FORMATION_BASE + ScoreConfig.FORMATION_INCREMENT * i;
 		}
-		GameManager.Instance.MissionMgrInstance.AddScore(score);
 		ShowScoreText(score, new Vector3(sx / fm.m_CellList.Count, sy / fm.m_CellList.Count));
 	}
 	

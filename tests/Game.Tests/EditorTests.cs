@@ -239,7 +239,7 @@ namespace Game.Tests
 				game.Do("frames 40");
 				game.Find<Board>("Board").m_AutoPlay = true;
 				game.Do("wait 2");
-				Assert.True(int.Parse(game.Find<Text>("UIIngame/Moves").text) < 3);
+				Assert.True(int.Parse(game.Find<Text>("UIIngame/Moves").text) < 10);
 				Assert.Equal(0, Host.ErrorCount);
 			}
 		}

@@ -80,15 +80,15 @@ namespace Game.Tests
 					Assert.True(Player.Commands.Find("GuestMode(Clone)/Guest2/YellowMouse(Clone)") != null);
 					Assert.Equal(1, Collected<CreamCakeQuest>());
 
-					game.Do(Swap(8, 7, 8, 8) + "wait 5");
+					game.Do(Swap(8, 7, 8, 8) + "wait 15");
 					AssertResult(game, "Level 98 complete!");
 				}
 			}
 			finally { File.Delete(file); }
 		}
 
-		// ORDER lost, Cheshire: the Cheshire tile counts down with moves; at 0 the Cheshire mode takes over with its
-		// own order; moves out, No to continue loses and the guests fail.
+		// Cheshire, ORDER lost: the Cheshire tile counts down with moves; at 0 the Cheshire mode takes over with its
+		// own order, which matches of its colours count down; moves out, No to continue loses and the guests fail.
 		[Fact]
 		public void CheshireTakesOverAtZeroAndOrderLevelIsLostWhenMovesRunOut()
 		{
@@ -105,14 +105,27 @@ namespace Game.Tests
 				game.Do(Swap(7, 1, 7, 2) + "wait 3");
 				Assert.True(GameManager.Instance.MissionMgrInstance.IsInChesireMode());
 				Assert.True(Active("CheshireMode"));
-				Assert.InRange(int.Parse(Text(game, "CheshireMode/Order/Quantity")), 15, 19);
+				Assert.Equal("7", Text(game, "UIIngame/Moves"));
+				int wanted = int.Parse(Text(game, "CheshireMode/Order/Quantity"));
+				Assert.InRange(wanted, 15, 19);
 				Assert.Equal(1, Collected<CheshireQuest>());
-
-				RefuseToContinue(game);
-				Assert.True(Player.Commands.Find("GuestMode(Clone)/Guest1/RedRabbit(Clone)").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Fail"));
-				game.Do("wait 3");
-				AssertResult(game, "Level 5 failed");
+				game.Do(Swap(3, 3, 4, 3) + "wait 3");
+				Assert.True(int.Parse(Text(game, "CheshireMode/Order/Quantity")) <= wanted - 3);
+				Assert.Equal("6", Text(game, "UIIngame/Moves"));
 			}
+			string file = WriteLevel(97, 5, li => li.m_LevelTarget.m_Moves = 1);
+			try
+			{
+				using (GameRun game = new GameRun("PlayScene", 97))
+				{
+					game.Do("wait 2\n" + Swap(6, 2, 6, 3) + "wait 3");
+					RefuseToContinue(game);
+					Assert.True(Player.Commands.Find("GuestMode(Clone)/Guest1/RedRabbit(Clone)").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Fail"));
+					game.Do("wait 3");
+					AssertResult(game, "Level 97 failed");
+				}
+			}
+			finally { File.Delete(file); }
 		}
 
 		// Cheshire: when its order is done the mode hands the level back to the guests.

@@ -65,14 +65,14 @@ namespace Game.Tests
 				Assert.Equal("Cell(8,2)", Board.m_FXSelect.transform.parent.name);
 				game.Do(Tap(8, 1) + "frames 40");
 				Assert.Equal("MatchWrong", SoundManager.Instance.m_SoundSource.lastPlayed.name);
-				Assert.Equal("3", Text(game, "UIIngame/Moves"));
+				Assert.Equal("10", Text(game, "UIIngame/Moves"));
 				Assert.Equal(4, TileAt(8, 1).m_Color);
 
 				game.Do(Swap(8, 0, 8, 1) + "frames 2");
-				Assert.Equal("2", Text(game, "UIIngame/Moves"));
+				Assert.Equal("9", Text(game, "UIIngame/Moves"));
 				game.Do("wait 3");
 				Assert.Equal("0", Text(game, "UIIngame/Orders/Order1/Quantity"));
-				Assert.True(GameManager.Instance.MissionMgrInstance.GetScore() >= ScoreConfig.FORMATION_BASE + 3 * ScoreConfig.ORDER);
+				Assert.Equal(ScoreConfig.FORMATION_BASE + 3 * ScoreConfig.ORDER, GameManager.Instance.MissionMgrInstance.GetScore());
 				Assert.Equal(0, Enumerable.Range(0, 81).Count(i => At(i / 9, i % 9).IsEmpty()));
 				Assert.Equal(0, Host.ErrorCount);
 			}
@@ -212,7 +212,7 @@ namespace Game.Tests
 				game.Do("frames 120\ncall Board Board.OnHomeConfirmed\nwait 2.5");
 				Assert.Equal("Level 5 failed", Text(game, "UIIngame/Result/Title"));
 				game.Do(Swap(8, 0, 8, 1) + "frames 30");
-				Assert.Equal("3", Text(game, "UIIngame/Moves"));
+				Assert.Equal("10", Text(game, "UIIngame/Moves"));
 				Assert.Equal(4, PlayerPrefs.GetInt("Lives"));
 				Assert.Equal(0, Host.ErrorCount);
 			}
@@ -232,7 +232,7 @@ namespace Game.Tests
 				game.Do(Tap(8, 4) + "wait 3");
 				Assert.Equal("2", Text(game, "UIIngame/Boosters/Booster1/Left"));
 				Assert.NotEqual(hit, TileAt(8, 4));
-				Assert.Equal("3", Text(game, "UIIngame/Moves"));
+				Assert.Equal("10", Text(game, "UIIngame/Moves"));
 
 				game.Do("call UIIngame UIIngame.OnBoosterSelect 4\ncall UIIngame/Booster UIPanelBooster.OnBuy\nwait 1.1");
 				Assert.True(game.Find<UIShop>("UIIngame/Shop").gameObject.activeSelf);

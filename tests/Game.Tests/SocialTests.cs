@@ -268,7 +268,7 @@ namespace Game.Tests
 				// The board asks this when the moves run out.
 				log = Log(game, "call UIIngame UIIngame.AskForRebuy\ncall UIIngame/Continue UIContinue.OnYes\nwait 1.5\ncall Board Board.OnHomeConfirmed");
 				Assert.Contains("Flurry event ContinueConfirm {\"level\":5,\"tryCount\":1,\"result\":true}", log);
-				Assert.Contains("Flurry event EndLevel {\"level\":5,\"tryCount\":1,\"result\":3,\"moveLeft\":8,\"continued\":true," +
+				Assert.Contains("Flurry event EndLevel {\"level\":5,\"tryCount\":1,\"result\":3,\"moveLeft\":15,\"continued\":true," +
 					"\"preBoostUsed\":[0,0,0],\"boostUsed\":[1,0,0,0]}", log);
 				Assert.Equal(0, Host.ErrorCount);
 			}
