@@ -14,7 +14,8 @@ namespace UnityEngine.Events
 		readonly List<UnityAction> m_Calls = new List<UnityAction>();
 		public void AddListener(UnityAction call) { m_Calls.Add(call); }
 		public void RemoveListener(UnityAction call) { m_Calls.Remove(call); }
-		public void Invoke() { foreach (UnityAction a in m_Calls.ToArray()) a(); }
+		// As Unity: a listener whose target is a destroyed UnityEngine.Object is skipped.
+		public void Invoke() { foreach (UnityAction a in m_Calls.ToArray()) if (!(a.Target is Object) || (Object)a.Target) a(); }
 	}
 }
 
