@@ -1,5 +1,5 @@
 // Stand-in for the App42 Cloud API SDK (ShepHertz): the entry point that hands out the services. The
-// services keep their users and documents in memory for the run and answer at once through App42CallBack.
+// services keep their users and documents in App42Data and answer at once through App42CallBack.
 namespace com.shephertz.app42.paas.sdk.csharp {
 	public class App42API {
 		public static void Initialize(string apiKey, string secretKey) { }
@@ -8,10 +8,7 @@ namespace com.shephertz.app42.paas.sdk.csharp {
 
 		public static storage.StorageService BuildStorageService() { return new storage.StorageService(); }
 
-		// A fresh service, no users or documents, for the next run in this process (called by Host.Reset).
-		internal static void ResetService() {
-			user.UserService.ResetService();
-			storage.StorageService.ResetService();
-		}
+		// A fresh service for the next run in this process (called by Host.Reset).
+		internal static void ResetService() { App42Data.Reset(); }
 	}
 }

@@ -1,14 +1,10 @@
 // Stand-in for the App42 Cloud API SDK (ShepHertz): the storage service, with its JSON documents kept in
-// memory for the run, per database and collection.
+// App42Data, per database and collection.
 using System.Collections.Generic;
 using System.Text.Json;
 
 namespace com.shephertz.app42.paas.sdk.csharp.storage {
 	public class StorageService {
-		private static Dictionary<string, List<string>> m_Collections = new Dictionary<string, List<string>>();
-
-		internal static void ResetService() { m_Collections.Clear(); }
-
 		public void FindDocumentByKeyValue(string dbName, string collectionName, string key, string value, App42CallBack requestCallback) {
 			List<string> found = Collection(dbName, collectionName).FindAll(d => Matches(d, key, value));
 			if (found.Count == 0) {
@@ -23,13 +19,15 @@ namespace com.shephertz.app42.paas.sdk.csharp.storage {
 			List<string> docs = Collection(dbName, collectionName);
 			docs.RemoveAll(d => Matches(d, key, value));
 			docs.Add(newJsonDoc);
+			App42Data.Save();
 			requestCallback.OnSuccess(new Storage(new[] { newJsonDoc }));
 		}
 
 		private static List<string> Collection(string dbName, string collectionName) {
+			App42Data.Load();
 			string name = dbName + "/" + collectionName;
-			if (!m_Collections.ContainsKey(name)) m_Collections[name] = new List<string>();
-			return m_Collections[name];
+			if (!App42Data.Collections.ContainsKey(name)) App42Data.Collections[name] = new List<string>();
+			return App42Data.Collections[name];
 		}
 
 		private static bool Matches(string doc, string key, string value) {

@@ -22,8 +22,8 @@ namespace com.shephertz.app42.paas.sdk.csharp.user {
 		}
 
 		public class Profile {
-			private string m_FirstName;
-			private string m_LastName;
+			internal string m_FirstName;
+			internal string m_LastName;
 
 			public void SetFirstName(string firstName) { m_FirstName = firstName; }
 

@@ -1,15 +1,10 @@
-// Stand-in for the App42 Cloud API SDK (ShepHertz): the user service, with its accounts kept in memory for the run.
+// Stand-in for the App42 Cloud API SDK (ShepHertz): the user service, with its accounts kept in App42Data.
 using System.Collections.Generic;
 
 namespace com.shephertz.app42.paas.sdk.csharp.user {
 	public class UserService {
-		private static Dictionary<string, User> m_Users = new Dictionary<string, User>();
-		private static Dictionary<string, string> m_Passwords = new Dictionary<string, string>();
-
-		internal static void ResetService() {
-			m_Users.Clear();
-			m_Passwords.Clear();
-		}
+		private static Dictionary<string, User> m_Users { get { App42Data.Load(); return App42Data.Users; } }
+		private static Dictionary<string, string> m_Passwords { get { App42Data.Load(); return App42Data.Passwords; } }
 
 		public void CreateUser(string uName, string pwd, string emailAddress, App42CallBack requestCallback) {
 			if (m_Users.ContainsKey(uName)) {
@@ -18,6 +13,7 @@ namespace com.shephertz.app42.paas.sdk.csharp.user {
 			}
 			m_Users[uName] = new User(uName, emailAddress);
 			m_Passwords[uName] = pwd;
+			App42Data.Save();
 			requestCallback.OnSuccess(m_Users[uName].Copy());
 		}
 
@@ -38,6 +34,7 @@ namespace com.shephertz.app42.paas.sdk.csharp.user {
 				return;
 			}
 			stored.SetProfile(userObj.GetProfile() == null ? null : userObj.GetProfile().Copy());
+			App42Data.Save();
 			requestCallback.OnSuccess(stored.Copy());
 		}
 	}
