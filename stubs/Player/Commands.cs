@@ -1,5 +1,6 @@
-// The player's commands: run frames, feed taps, drags and keys, call what a UI button's onClick calls, show
-// the objects of the loaded scenes, list the PlayerPrefs, set the random seed.
+// The player's commands: run frames, feed taps, drags and keys, call what a UI button's onClick calls, set a
+// public field as Unity's Inspector does, show the objects of the loaded scenes, list the PlayerPrefs, set the
+// random seed.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -30,6 +31,7 @@ namespace Player
 					case "key": Key((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); break;
 					case "call": output.WriteLine(Call(w[1], w[2], w.Length > 3 ? string.Join(" ", w, 3, w.Length - 3) : null)); break;
 					case "type": output.WriteLine(Type(w[1], w.Length > 2 ? string.Join(" ", w, 2, w.Length - 2) : "")); break;
+					case "set": output.WriteLine(Set(w[1], w[2], string.Join(" ", w, 3, w.Length - 3))); break;
 					case "show": output.Write(Show(w.Length > 1 ? w[1] : null)); break;
 					case "prefs": foreach (KeyValuePair<string, string> p in PlayerPrefs.All()) output.WriteLine(p.Key + " = " + p.Value); break;
 					case "seed": UnityEngine.Random.InitState(int.Parse(w[1])); break;
@@ -70,16 +72,28 @@ namespace Player
 			Host.Frame();
 		}
 
-		/// <summary>Finds an object by scene path: a root's name, then children's names separated by '/'.</summary>
+		/// <summary>Finds an object by scene path: a root's name, then children's names separated by '/'. A name
+		/// "NAME#N" picks the N-th object of that name (from 1).</summary>
 		public static GameObject Find(string path)
 		{
-			string[] parts = path.Split(new[] { '/' }, 2);
-			foreach (GameObject root in Host.Roots())
+			List<Transform> roots = new List<Transform>();
+			foreach (GameObject root in Host.Roots()) roots.Add(root.transform);
+			Transform t = Find(roots, path.Split('/'), 0);
+			return t != null ? t.gameObject : null;
+		}
+
+		static Transform Find(IEnumerable<Transform> level, string[] parts, int i)
+		{
+			string name = parts[i];
+			int hash = name.LastIndexOf('#'), n = 0, count = 0;
+			if (hash > 0 && int.TryParse(name.Substring(hash + 1), out n)) name = name.Substring(0, hash);
+			foreach (Transform t in level)
 			{
-				if (root.name != parts[0]) continue;
-				if (parts.Length == 1) return root;
-				Transform t = root.transform.Find(parts[1]);
-				if (t != null) return t.gameObject;
+				if (t.name != name || (n > 0 && ++count != n)) continue;
+				List<Transform> children = new List<Transform>();
+				foreach (Transform child in t) children.Add(child);
+				Transform found = i == parts.Length - 1 ? t : Find(children, parts, i + 1);
+				if (found != null || n > 0) return found;
 			}
 			return null;
 		}
@@ -105,6 +119,25 @@ namespace Player
 					return "called " + type + "." + method + (arg == null ? "" : "(" + arg + ")");
 				}
 				return "no method " + method + " on " + type;
+			}
+			return "no component " + type + " on " + path;
+		}
+
+		/// <summary>What Unity's Inspector does: sets COMPONENT.FIELD, a public field of a plain type, on the object.</summary>
+		public static string Set(string path, string target, string value)
+		{
+			GameObject go = Find(path);
+			if (go == null) return "no object " + path;
+			int dot = target.LastIndexOf('.');
+			if (dot < 0) return "expected COMPONENT.FIELD";
+			string type = target.Substring(0, dot), field = target.Substring(dot + 1);
+			foreach (Component c in go.GetComponents<Component>())
+			{
+				if (c.GetType().Name != type) continue;
+				FieldInfo f = c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public);
+				if (f == null || !(f.FieldType.IsPrimitive || f.FieldType.IsEnum || f.FieldType == typeof(string))) return "no plain field " + field + " on " + type;
+				f.SetValue(c, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, value, true) : Convert.ChangeType(value, f.FieldType, Inv));
+				return "set " + type + "." + field + " = " + Convert.ToString(f.GetValue(c), Inv);
 			}
 			return "no component " + type + " on " + path;
 		}

@@ -236,9 +236,7 @@ namespace Game.Tests
 			{
 				// Not before 0.5 s: SwapCell holds a swap that long after the last hint (time 0), and meanwhile
 				// AutoMove would start another swap every frame.
-				game.Do("frames 40");
-				game.Find<Board>("Board").m_AutoPlay = true;
-				game.Do("wait 2");
+				game.Do("frames 40\nset Board Board.m_AutoPlay true\nwait 2");
 				Assert.True(int.Parse(game.Find<Text>("UIIngame/Moves").text) < 10);
 				Assert.Equal(0, Host.ErrorCount);
 			}

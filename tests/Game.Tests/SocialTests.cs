@@ -12,7 +12,7 @@ namespace Game.Tests
 {
 	public class SocialTests : IDisposable
 	{
-		// The signed-in player Ann (100): two friends who play, three to invite, pending requests.
+		// The signed-in player Ann (100): two friends who play, three to invite, pending requests (one she sent).
 		const string Ann = @"{'id':'100','first_name':'Ann','last_name':'Lee','friends':[
 			{'id':'101','name':'Bob Ray','picture':'https://example.com/101.png','installed':true},
 			{'id':'102','name':'Cid Moe','picture':'https://example.com/102.png','installed':true},
@@ -21,7 +21,8 @@ namespace Game.Tests
 			{'id':'203','name':'Fay Orr','picture':'https://example.com/203.png','installed':false}],
 			'apprequests':[{'id':'900','from':{'id':'101','name':'Bob Ray'},'data':'SendLive'},
 			{'id':'901','from':{'id':'102','name':'Cid Moe'},'data':'AskLive'},
-			{'id':'902','from':{'id':'103','name':'Gus Day'},'data':'SendLive'}]}";
+			{'id':'902','from':{'id':'103','name':'Gus Day'},'data':'SendLive'},
+			{'id':'903','from':{'id':'100','name':'Ann Lee'},'to':{'id':'101','name':'Bob Ray'},'data':'AskLive'}]}";
 
 		readonly string m_OldAccount = Environment.GetEnvironmentVariable("FB_ACCOUNT_FILE");
 
@@ -193,7 +194,7 @@ namespace Game.Tests
 			}
 		}
 
-		// Invite friends and ask for lives (UIPanelAsk): the chosen ids and the message go out.
+		// Invite friends and ask for lives (UIPanelAsk), after a restart that keeps the session: the chosen ids and the message go out.
 		[Fact]
 		public void PanelSendsInvitesAndAsksToTheChosenFriends()
 		{
@@ -201,11 +202,15 @@ namespace Game.Tests
 			{
 				Account(game, Ann);
 				LoginFromMap(game);
-				string log = Log(game, "call Canvas/Friends/InviteAble/Viewport/Content/Friend(Clone) UIFriendSelector.OnClick\n" +
+				game.Start("ProgMap");
+				game.Do("frames 2");
+				Assert.True(FB.IsLoggedIn);
+				LoginFromMap(game);
+				string log = Log(game, "call Canvas/Friends/InviteAble/Viewport/Content/Friend(Clone)#2 UIFriendSelector.OnClick\n" +
 					"call Canvas/Friends UIPanelAsk.OnAsk\ncall Canvas/Friends UIPanelAsk.ShowAsAskLives\n" +
 					"call Canvas/Friends UIPanelAsk.OnIngameFriends\ncall Canvas/Friends/Ingame/Viewport/Content/Friend(Clone) UIFriendSelector.OnClick\n" +
 					"call Canvas/Friends UIPanelAsk.OnAsk");
-				Assert.Contains("to [\"202\",\"203\"]: AnnLee invite you to play CandyLand (data , title Invite your friend to play!)", log);
+				Assert.Contains("to [\"201\",\"203\"]: AnnLee invite you to play CandyLand (data , title Invite your friend to play!)", log);
 				Assert.Contains("to [\"102\"]: AnnLee ask you for a live (data AskLive, title Ask your friend for lives)", log);
 				Assert.Equal("Ask for lives", game.Find<Text>("Canvas/Friends/Title").text);
 				Assert.Equal(0, Host.ErrorCount);

@@ -4,7 +4,10 @@
 // { "id": "100", "first_name": "Ann", "last_name": "Lee",
 //   "friends": [ { "id": "101", "name": "Bob Ray", "picture": "https://example.com/101.png", "installed": true } ],
 //   "apprequests": [ { "id": "900", "from": { "id": "101", "name": "Bob Ray" }, "data": "SendLive", "message": "Have a life" } ] }
+// A request's "to" ({ "id", "name" }) is optional; without it the request is addressed to the signed-in player.
 // Login answers on the next frame; without the variable or the file, it answers cancelled. Changes (deleted or sent requests) stay in memory.
+// As the SDK keeps its token on the device, the signed-in id is kept in the file fb_session under
+// Application.persistentDataPath: FB.Init signs that user in again while the account file is there; LogOut forgets it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,6 +24,8 @@ namespace Facebook.Unity {
 
 		public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity) {
 			IsInitialized = true;
+			string file = Environment.GetEnvironmentVariable("FB_ACCOUNT_FILE");
+			if (File.Exists(SessionFile()) && !string.IsNullOrEmpty(file) && File.Exists(file)) SignIn(file);
 			if (onInitComplete != null) onInitComplete();
 		}
 
@@ -38,17 +43,25 @@ namespace Facebook.Unity {
 			if (string.IsNullOrEmpty(file) || !File.Exists(file)) {
 				result.RawResult = "{\"cancelled\":true}";
 			} else {
-				m_Account = JsonNode.Parse(File.ReadAllText(file)).AsObject();
-				AccessToken.CurrentAccessToken = new AccessToken(Str(m_Account["id"]));
+				SignIn(file);
+				File.WriteAllText(SessionFile(), AccessToken.CurrentAccessToken.UserId);
 				result.AccessToken = AccessToken.CurrentAccessToken;
 				result.RawResult = new JsonObject { ["user_id"] = AccessToken.CurrentAccessToken.UserId, ["granted_permissions"] = string.Join(",", permissions) }.ToJsonString();
 			}
 			if (callback != null) callback(result);
 		}
 
-		// A fresh service for the next run in this process (called by Host.Reset).
+		private static void SignIn(string file) {
+			m_Account = JsonNode.Parse(File.ReadAllText(file)).AsObject();
+			AccessToken.CurrentAccessToken = new AccessToken(Str(m_Account["id"]));
+		}
+
+		private static string SessionFile() { return Path.Combine(Application.persistentDataPath, "fb_session"); }
+
+		// A fresh service for the next run in this process (called by Host.Reset); the device keeps the session file.
 		internal static void ResetService() {
-			LogOut();
+			m_Account = null;
+			AccessToken.CurrentAccessToken = null;
 			IsInitialized = false;
 			m_SentCount = 0;
 		}
@@ -56,6 +69,7 @@ namespace Facebook.Unity {
 		public static void LogOut() {
 			m_Account = null;
 			AccessToken.CurrentAccessToken = null;
+			File.Delete(SessionFile());
 		}
 
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback) {
@@ -108,13 +122,13 @@ namespace Facebook.Unity {
 			return list;
 		}
 
-		// Pending requests, all addressed to the signed-in player.
+		// Pending requests, addressed to their own "to" or else to the signed-in player.
 		private static JsonArray Requests() {
 			JsonArray list = new JsonArray();
 			string me = (Str(m_Account["first_name"]) + " " + Str(m_Account["last_name"])).Trim();
 			foreach (JsonNode r in List("apprequests")) {
 				JsonObject o = r.DeepClone().AsObject();
-				o["to"] = new JsonObject { ["id"] = Str(m_Account["id"]), ["name"] = me };
+				if (o["to"] == null) o["to"] = new JsonObject { ["id"] = Str(m_Account["id"]), ["name"] = me };
 				list.Add(o);
 			}
 			return list;
