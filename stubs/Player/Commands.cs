@@ -98,48 +98,47 @@ namespace Player
 			return null;
 		}
 
+		/// <summary>The component named by COMPONENT.MEMBER on the object at path, and MEMBER; null and why if none.</summary>
+		static Component Target(string path, string target, out string member, out string error)
+		{
+			GameObject go = Find(path);
+			int dot = target.LastIndexOf('.');
+			member = dot < 0 ? null : target.Substring(dot + 1);
+			error = go == null ? "no object " + path : dot < 0 ? "expected COMPONENT.MEMBER" : "no component " + target.Substring(0, dot) + " on " + path;
+			if (go != null && dot >= 0)
+				foreach (Component c in go.GetComponents<Component>())
+					if (c.GetType().Name == target.Substring(0, dot)) return c;
+			return null;
+		}
+
 		/// <summary>Does what a UI button's onClick does: calls COMPONENT.METHOD on the object, with one argument.</summary>
 		public static string Call(string path, string target, string arg)
 		{
-			GameObject go = Find(path);
-			if (go == null) return "no object " + path;
-			int dot = target.LastIndexOf('.');
-			if (dot < 0) return "expected COMPONENT.METHOD";
-			string type = target.Substring(0, dot), method = target.Substring(dot + 1);
-			foreach (Component c in go.GetComponents<Component>())
+			string method, error;
+			Component c = Target(path, target, out method, out error);
+			if (c == null) return error;
+			foreach (MethodInfo m in c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
 			{
-				if (c.GetType().Name != type) continue;
-				foreach (MethodInfo m in c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
-				{
-					ParameterInfo[] ps = m.GetParameters();
-					if (m.Name != method || ps.Length != (arg == null ? 0 : 1)) continue;
-					object[] args = arg == null ? null : new[] { Convert.ChangeType(arg, ps[0].ParameterType, Inv) };
-					try { m.Invoke(c, args); }
-					catch (TargetInvocationException e) { Host.LogException(e.InnerException); }
-					return "called " + type + "." + method + (arg == null ? "" : "(" + arg + ")");
-				}
-				return "no method " + method + " on " + type;
+				ParameterInfo[] ps = m.GetParameters();
+				if (m.Name != method || ps.Length != (arg == null ? 0 : 1)) continue;
+				object[] args = arg == null ? null : new[] { Convert.ChangeType(arg, ps[0].ParameterType, Inv) };
+				try { m.Invoke(c, args); }
+				catch (TargetInvocationException e) { Host.LogException(e.InnerException); }
+				return "called " + target + (arg == null ? "" : "(" + arg + ")");
 			}
-			return "no component " + type + " on " + path;
+			return "no method " + method + " on " + c.GetType().Name;
 		}
 
 		/// <summary>What Unity's Inspector does: sets COMPONENT.FIELD, a public field of a plain type, on the object.</summary>
 		public static string Set(string path, string target, string value)
 		{
-			GameObject go = Find(path);
-			if (go == null) return "no object " + path;
-			int dot = target.LastIndexOf('.');
-			if (dot < 0) return "expected COMPONENT.FIELD";
-			string type = target.Substring(0, dot), field = target.Substring(dot + 1);
-			foreach (Component c in go.GetComponents<Component>())
-			{
-				if (c.GetType().Name != type) continue;
-				FieldInfo f = c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public);
-				if (f == null || !(f.FieldType.IsPrimitive || f.FieldType.IsEnum || f.FieldType == typeof(string))) return "no plain field " + field + " on " + type;
-				f.SetValue(c, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, value, true) : Convert.ChangeType(value, f.FieldType, Inv));
-				return "set " + type + "." + field + " = " + Convert.ToString(f.GetValue(c), Inv);
-			}
-			return "no component " + type + " on " + path;
+			string field, error;
+			Component c = Target(path, target, out field, out error);
+			if (c == null) return error;
+			FieldInfo f = c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public);
+			if (f == null || !(f.FieldType.IsPrimitive || f.FieldType.IsEnum || f.FieldType == typeof(string))) return "no plain field " + field + " on " + c.GetType().Name;
+			f.SetValue(c, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, value, true) : Convert.ChangeType(value, f.FieldType, Inv));
+			return "set " + target + " = " + Convert.ToString(f.GetValue(c), Inv);
 		}
 
 		/// <summary>What typing into an input field (or picking a dropdown entry) leaves in it; the field's
