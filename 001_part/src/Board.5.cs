@@ -325,8 +325,8 @@ public partial class Board : MonoBehaviour
 		
 		
 
-		for (int x = 0; x < m_Width; ++x)
-			for (int y = 0; y < m_Height; ++y)
+		for (int x = 0; x < m_Height; ++x)
+			for (int y = 0; y < m_Width; ++y)
 				if (!m_CellMat[x, y].IsEmpty())
 				{
 					// Animator is disabled during the intro tween so it doesn't override scale and
@@ -344,8 +344,10 @@ public partial class Board : MonoBehaviour
 	public void OnComplete(object o)
 	{
 		BoardPosition p = (BoardPosition)o;
-		// Re-enables the Animator on whatever tile is at this position when the tween ends.
-		m_CellMat[p.row, p.col].m_Tile.GetComponent<Animator>().enabled = true;
+		// Re-enables the Animator on whatever tile is at this position when the tween ends, if a
+		// tile is still there (a playtest may already have cleared it).
+		if (m_CellMat[p.row, p.col].m_Tile)
+			m_CellMat[p.row, p.col].m_Tile.GetComponent<Animator>().enabled = true;
 		
 	}
 	

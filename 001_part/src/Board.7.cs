@@ -14,9 +14,9 @@ public partial class Board : MonoBehaviour
 		// Counts each cookie cell whose position appears in the formation's cell list; a position
 		// listed twice in the list is counted twice.
 		int r = 0;
-		for (var i = 0; i < m_Width; i++)
+		for (var i = 0; i < m_Height; i++)
 		{
-			for (var j = 0; j < m_Height; j++)
+			for (var j = 0; j < m_Width; j++)
 			{
 				if (m_CellMat[i, j].IsCookie() == true) // is a cookie
 				{
@@ -581,7 +581,7 @@ public partial class Board : MonoBehaviour
 
 	public void SetCanShowEndGame(bool val)
 	{
-		m_CanShowEndGame = true;
+		m_CanShowEndGame = val;
 	}
 
 	public int GetFairyCount()

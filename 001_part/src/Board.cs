@@ -575,9 +575,9 @@ public partial class Board : MonoBehaviour {
 
         if (m_CellMat != null)
         {
-            for (int row = 0; row < m_Height; ++row)
+            for (int row = 0; row < m_CellMat.GetLength(0); ++row)
             {
-                for (int col = 0; col < m_Width; ++col)
+                for (int col = 0; col < m_CellMat.GetLength(1); ++col)
                 {
                     // Returns the previous level's cells to the pool before the new matrix
                     // replaces it.

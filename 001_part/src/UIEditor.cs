@@ -74,10 +74,14 @@ public class UIEditor : MonoBehaviour {
 		// OnOrdersChanged. That method clears and rebuilds m_TypeNeed and m_Quantity while this
 		// loop reads them, so the flag makes it return early.
 		m_IsRefreshing = true;
-		// Rows past m_TypeNeed.Count are not reset here and keep whatever they showed before.
+		// Rows past m_TypeNeed.Count are emptied, so OnOrdersChanged drops them.
 		for (int i = 0; i < levelTarget.m_TypeNeed.Count; i++)
 		{
 			m_OrderList[i].SetOrder(levelTarget.m_TypeNeed[i], levelTarget.m_Quantity[i]);
+		}
+		for (int i = levelTarget.m_TypeNeed.Count; i < m_OrderList.Length; i++)
+		{
+			m_OrderList[i].SetOrder(-1, 0);
 		}
 		m_IsRefreshing = false;
 
@@ -182,8 +186,13 @@ public class UIEditor : MonoBehaviour {
 
 	public void UpdateLevelMoves()
 	{
-		LevelTarget levelTarget = m_LevelEditor.m_CurrentLevelInfo.m_LevelTarget;
-		levelTarget.m_Moves = int.Parse(m_MovesInput.text);
+		// Text that is not numeric leaves the stored moves unchanged.
+		try {
+			LevelTarget levelTarget = m_LevelEditor.m_CurrentLevelInfo.m_LevelTarget;
+			levelTarget.m_Moves = int.Parse(m_MovesInput.text);
+		}
+		catch(System.Exception ex)
+		{}
 	}
 
 	public void UpdateLevelStars()

@@ -92,7 +92,7 @@ namespace Game.Tests
 			}
 		}
 
-		// Mission page: the fields and rows write into the level's target; bad text is dropped, an empty moves field throws.
+		// Mission page: the fields and rows write into the level's target; bad text, an empty moves field too, is dropped.
 		[Fact]
 		public void MissionPageWritesTheTarget()
 		{
@@ -121,11 +121,12 @@ namespace Game.Tests
 
 				game.Do("type UIEditor/MissionPage/Moves\ncall UIEditor UIEditor.UpdateLevelMoves");
 				Assert.Equal(25, t.m_Moves);
-				Assert.Equal(1, Host.ErrorCount);
+				Assert.Equal(0, Host.ErrorCount);
 			}
 		}
 
-		// Save, back, next and select: a saved level opens again the same; back stops at level 1.
+		// Save, back, next and select: a saved level opens again the same; back stops at level 1. A level of 8 rows and
+		// one order, then level 1 again: no row of another level's cells or orders is left.
 		[Fact]
 		public void SavedLevelOpensAgainTheSame()
 		{
@@ -156,6 +157,21 @@ namespace Game.Tests
 					game.Do("call Board LevelEditor.OnLevelSelect 1\ncall Board LevelEditor.OnBack");
 					Assert.Equal("Level: 1", game.Find<Text>("UIEditor/LevelText").text);
 					Assert.Equal(0, Host.ErrorCount);
+
+					LevelInfo small = LevelInfo.Load("Assets/Resources/level/5.json");
+					small.m_Height = 8;
+					foreach (System.Collections.IList cells in new System.Collections.IList[] { small.m_CellType, small.m_TileType, small.m_UpperTileType, small.m_TileColor })
+						while (cells.Count > 72) cells.RemoveAt(72);
+					small.m_LevelTarget.m_TypeNeed = new System.Collections.Generic.List<int> { 2 };
+					small.m_LevelTarget.m_Quantity = new System.Collections.Generic.List<int> { 5 };
+					small.SaveToJson("Assets/Resources/level/96.json");
+					game.Do("call Board LevelEditor.OnLevelSelect 96\ncall UIEditor UIEditor.OnMission\ntype UIEditor/MissionPage/Order1/Quantity 7\n" +
+						"call UIEditor/MissionPage/Order1 UIEditorOrder.OnValueChanged 3");
+					LevelTarget t = game.Find<LevelEditor>("Board").m_CurrentLevelInfo.m_LevelTarget;
+					Assert.Equal(new[] { 2, 7 }, new[] { t.m_TypeNeed.Single(), t.m_Quantity.Single() });
+					game.Do("call Board LevelEditor.OnLevelSelect 1");
+					Assert.Equal(0, Host.ErrorCount);
+					Assert.NotNull(b.GetCellByRowAndColumn(8, 8));
 				}
 				finally { Drop(dir); }
 			}

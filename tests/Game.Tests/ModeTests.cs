@@ -154,6 +154,7 @@ namespace Game.Tests
 		}
 
 		// COOKIE: matches on cookie cells crack them and the HUD counter counts down; all cracked wins; moves out loses.
+		// A board 8 wide and 9 high (level 2 without its last column) plays too, by hand and in the editor's playtest.
 		[Fact]
 		public void CookieLevelIsWonWhenEveryCookieIsCrackedAndLostWhenMovesRunOut()
 		{
@@ -174,6 +175,29 @@ namespace Game.Tests
 				Assert.Equal("3", Text(game, "UIIngame/CookieDish/Cookie/Quantity"));
 				AssertResult(game, "Level 2 failed");
 			}
+			string file = WriteLevel(96, 2, li =>
+			{
+				li.m_Width = 8;
+				foreach (System.Collections.IList cells in new System.Collections.IList[] { li.m_CellType, li.m_TileType, li.m_UpperTileType, li.m_TileColor })
+					for (int i = 8 * 9; i >= 8; i -= 9) cells.RemoveAt(i);
+				li.m_SpawnerList.RemoveAll(s => s.col == 8);
+			});
+			try
+			{
+				using (GameRun game = new GameRun("PlayScene", 96))
+				{
+					Func<int, int, string> tap = (r, c) => FormattableString.Invariant(
+						$"tap {GameManager.Instance.BoardInstance.GetCellByRowAndColumn(r, c).transform.position.x} {2.252 - 1.168 * r}\n");
+					game.Do("wait 3");
+					game.Do(tap(6, 6) + tap(6, 7) + "wait 8");
+					Assert.Equal("3", Text(game, "UIIngame/CookieDish/Cookie/Quantity"));
+					game.Start("LevelEditor");
+					game.Do("frames 3\ntype UIEditor/LevelInput 96\ncall UIEditor UIEditor.OnLevelSelect\ncall Board LevelEditor.OnPlayTest\nwait 3");
+					Assert.StartsWith("RUN: ", game.Find<Text>("Board/TestingDashboard").text);
+					Assert.Equal(0, Host.ErrorCount);
+				}
+			}
+			finally { File.Delete(file); }
 		}
 
 		// ICE_CREAM: a fish is freed when every cell over it is cleared and a flamingo eats it; all freed wins;
