@@ -66,12 +66,12 @@ public class BossMode : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Only the exact count matters; isMoveLeft has no effect on the result.
+	/// Reaching or passing the target counts; isMoveLeft has no effect on the result.
 	/// </summary>
 	public bool IsCompleted (bool isMoveLeft)
 	{
 
-		return m_Target == m_Cracked;
+		return m_Cracked >= m_Target;
 	}
 
 
@@ -89,7 +89,7 @@ public class BossMode : MonoBehaviour {
 		m_RedLeftText.text = m_RedLeft.ToString ();
 		if (m_TextOrderLeft != null)
 		{
-			m_TextOrderLeft.SetText ((m_Target - m_Cracked).ToString());
+			m_TextOrderLeft.SetText (Mathf.Max (0, m_Target - m_Cracked).ToString());
 			m_TextOrderLeft.GetComponent<Animator>().SetTrigger("Hightlight");
 		}
 	}

@@ -66,6 +66,13 @@ public class GuestMode : MonoBehaviour {
 		m_OrderLeft 	= orderType.Count;
 		m_OrderType	    = orderType;
 		m_OrderQuantity = orderQuantity;
+		// The total is every order's quantity, summed before the shown orders leave the queue.
+		m_TotalTarget = 0;
+		m_TotalCollected = 0;
+		for (int i = 0; i < m_OrderQuantity.Count; ++i)
+		{
+			m_TotalTarget += m_OrderQuantity [i];
+		}
 		// Fills min(order count, 3) slots.
 		int x = orderType.Count < m_Orders.Length ? orderType.Count : m_Orders.Length;
 		for (int i = 0; i < x ; ++i)
@@ -103,15 +110,6 @@ public class GuestMode : MonoBehaviour {
 		m_Dishes.SetActive (true);
 	
 		m_TextOrderLeft.SetText (m_OrderLeft.ToString());
-
-		// Sums only the quantities still queued, after the shown orders were removed. For example,
-		// five orders of 10 give 20.
-		m_TotalTarget = 0;
-		m_TotalCollected = 0;
-		for (int i = 0; i < m_OrderQuantity.Count; ++i)
-		{
-			m_TotalTarget += m_OrderQuantity [i];
-		}
 	}
 
 	/// <summary>
@@ -169,7 +167,7 @@ public class GuestMode : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// m_TotalCollected rises on every call, even when the order rejects the tile.
+	/// m_TotalCollected rises only when the order takes the tile.
 	/// </summary>
 	public bool OnTileEarn (TileType type, int color, int orderid)
 	{
@@ -177,13 +175,13 @@ public class GuestMode : MonoBehaviour {
 		if (m_Orders [orderid].Take (type, color)) {
 			m_GuestList [orderid].Feed ();
 			returned = true;
+			m_TotalCollected++;
 		}
 		if (m_Orders [orderid].IsCompleted ())
 		{
 			m_GuestList [orderid].FinishOrder();
 			m_Orders [orderid].Disappear ();
 		}
-		m_TotalCollected++;
 		return returned;
 	}
 

@@ -49,8 +49,8 @@ public class UIBossBar : MonoBehaviour
 			m_Target = 0.5f;
 			return;
 		}
-		// The target is red's share of the total, e.g. 3 green and 1 red gives 0.25.
-		m_Target = ( float ) red / ( float ) ( green + red ); 
+		// The target is green's share of the total, e.g. 3 green and 1 red gives 0.75.
+		m_Target = ( float ) green / ( float ) ( green + red ); 
 	}
 
 	private void SetGreenPercentage( float percent ) 

@@ -49,8 +49,9 @@ public class UIScoreBar : MonoBehaviour {
         {
             if (currentScore < 0)
             {
+                // Below the first threshold the angle moves linearly from the start to star 1's.
                 float dScore = (float)score;
-                zRot += dScore / m_StarScore[0];
+                zRot += dScore / m_StarScore[0] * (m_StarRot[1] - m_StarRot[0]);
             }
             else
             {

@@ -249,6 +249,23 @@ namespace Game.Tests
 				game.Do("wait 3");
 				AssertResult(game, "Level 4 failed");
 			}
+			// One fairy wanted, two freed by one match (fairies at (2,0) and (3,0), zones at (5,0) and (6,0)): won.
+			string file = WriteLevel(97, 4, li =>
+			{
+				li.m_LevelTarget.m_Fairies = 1;
+				li.m_TileType[2 * 9] = TileType.FAIRY;
+				li.m_SaveZoneList.Add(new SaveZoneInfo { row = 5, col = 0 });
+			});
+			try
+			{
+				using (GameRun game = new GameRun("PlayScene", 97))
+				{
+					game.Do("wait 2\n" + Swap(6, 0, 6, 1) + "wait 8");
+					Assert.Equal("0", Text(game, "UIIngame/OrderBar/StyleText"));
+					AssertResult(game, "Level 97 complete!");
+				}
+			}
+			finally { File.Delete(file); }
 		}
 
 		// BOSS: the HUD's green and red counters start from the jelly cells and count down as they are cleared.

@@ -73,6 +73,8 @@ namespace Game.Tests
 				game.Do("wait 3");
 				Assert.Equal("0", Text(game, "UIIngame/Orders/Order1/Quantity"));
 				Assert.Equal(ScoreConfig.FORMATION_BASE + 3 * ScoreConfig.ORDER, GameManager.Instance.MissionMgrInstance.GetScore());
+				// The score bar's needle: 210 of star 1's 300 points is 70% of the way from 90° to 30°.
+				Assert.Equal(48f, game.Find<RectTransform>("UIIngame/ScoreBar/Needle").localRotation.eulerAngles.z, 2);
 				Assert.Equal(0, Enumerable.Range(0, 81).Count(i => At(i / 9, i % 9).IsEmpty()));
 				Assert.Equal(0, Host.ErrorCount);
 			}
