@@ -204,14 +204,15 @@ public class GameManager : MonoBehaviour {
 
     private void CheckLivesOnLoad() {
         m_CurrentLives = PlayerPrefs.GetInt("Lives", 5);
-        string curTime = DateTime.Now.ToString();
+        // The time is kept in the invariant culture, so a change of device locale reads it the same.
+        string curTime = DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture);
         // With no saved time the refill clock starts now; lives default to 5.
-        m_LastTimeAddLives = DateTime.Parse(PlayerPrefs.GetString("LastTimeAddLives", curTime));
+        m_LastTimeAddLives = DateTime.Parse(PlayerPrefs.GetString("LastTimeAddLives", curTime), System.Globalization.CultureInfo.InvariantCulture);
     }
 
     private void WriteLivesPref() {
         PlayerPrefs.SetInt("Lives", m_CurrentLives);
-        PlayerPrefs.SetString("LastTimeAddLives", m_LastTimeAddLives.ToString());
+        PlayerPrefs.SetString("LastTimeAddLives", m_LastTimeAddLives.ToString(System.Globalization.CultureInfo.InvariantCulture));
     }
 
     public int GetBoostLeft(int id) {

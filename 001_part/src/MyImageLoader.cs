@@ -14,6 +14,8 @@ public class MyImageLoader : MonoBehaviour {
     public bool                                     m_NativeSize;
 
     private bool                                    m_Loaded;
+    private string                                  m_LoadedPath;
+    private Sprite                                  m_Sprite;
 
     private static List<ExternalTexture>            m_TextureList = new List<ExternalTexture>();
 
@@ -106,12 +108,12 @@ public class MyImageLoader : MonoBehaviour {
         {
             if (m_Type == LoaderType.SPRITE)
             {
-                Sprite sprite = Sprite.Create(tex, new Rect(0,0,tex.width,tex.height), new Vector2(0.5f, 0.5f));
-                GetComponent<SpriteRenderer>().sprite = sprite;
+                m_Sprite = Sprite.Create(tex, new Rect(0,0,tex.width,tex.height), new Vector2(0.5f, 0.5f));
+                GetComponent<SpriteRenderer>().sprite = m_Sprite;
             } else if (m_Type == LoaderType.IMAGE)
             {
-                Sprite sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
-                GetComponent<UnityEngine.UI.Image>().sprite = sprite;
+                m_Sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
+                GetComponent<UnityEngine.UI.Image>().sprite = m_Sprite;
 
                 if (m_NativeSize)
                 {
@@ -120,6 +122,7 @@ public class MyImageLoader : MonoBehaviour {
             }
 
             m_Loaded = true;
+            m_LoadedPath = path;
         }
 
     }
@@ -136,8 +139,15 @@ public class MyImageLoader : MonoBehaviour {
         }
     }
 
+    // Releases only what this loader holds: the path it loaded (m_Path may have changed since) and
+    // the sprite made from it.
     public void OnDestroy()
     {
-        RemoveTexture(m_Path);
+        if (m_Loaded)
+        {
+            RemoveTexture(m_LoadedPath);
+            Destroy(m_Sprite);
+            m_Loaded = false;
+        }
     }
 }

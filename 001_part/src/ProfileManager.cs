@@ -771,6 +771,8 @@ public class ProfileManager : MonoBehaviour {
 				ProfileManager.Instance.RegisterNewUser();
 				break;
 			case RequestID.RQ_CREATEUSER:
+				//Neither login nor a new user worked: no sync follows
+				ProfileManager.Instance.HideFBLoading();
 				break;
 			case RequestID.RQ_GETPROFILE:
 				break;

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -171,7 +172,7 @@ namespace Game.Tests
 			using (GameRun game = new GameRun("ProgMap"))
 			{
 				PlayerPrefs.SetInt("Lives", 0);
-				PlayerPrefs.SetString("LastTimeAddLives", DateTime.Now.AddSeconds(-100).ToString());
+				PlayerPrefs.SetString("LastTimeAddLives", DateTime.Now.AddSeconds(-100).ToString(CultureInfo.InvariantCulture));
 				game.Do("frames 10");
 				Assert.Equal("0", Text(game, "Canvas/LivesBar/Lives"));
 				Assert.StartsWith("18:", Text(game, "Canvas/LivesBar/Timer"));
@@ -185,7 +186,7 @@ namespace Game.Tests
 
 				game.Start("ProgMap");
 				PlayerPrefs.SetInt("Lives", 3);
-				PlayerPrefs.SetString("LastTimeAddLives", DateTime.Now.AddSeconds(-2500).ToString());
+				PlayerPrefs.SetString("LastTimeAddLives", DateTime.Now.AddSeconds(-2500).ToString(CultureInfo.InvariantCulture));
 				game.Do("frames 10");
 				Assert.Equal("5", Text(game, "Canvas/LivesBar/Lives"));
 				Assert.Equal("FULL", Text(game, "Canvas/LivesBar/Timer"));

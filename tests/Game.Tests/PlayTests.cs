@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Player;
@@ -286,14 +287,14 @@ namespace Game.Tests
 		}
 
 		// Lives: one comes back per m_TimeForOneLive seconds; with none left Play opens the ask-for-lives
-		// popup instead of the level.
+		// popup instead of the level. The saved time reads the same after the device's locale changes.
 		[Fact]
 		public void LivesComeBackAndNoneLeftAsksForLives()
 		{
 			using (GameRun game = new GameRun("FirstScene"))
 			{
 				PlayerPrefs.SetInt("Lives", 0);
-				PlayerPrefs.SetString("LastTimeAddLives", DateTime.Now.AddSeconds(-1300).ToString());
+				PlayerPrefs.SetString("LastTimeAddLives", DateTime.Now.AddSeconds(-1300).ToString(CultureInfo.InvariantCulture));
 				game.Do("frames 200\ncall Title FirstScene.OnPlay\nframes 60");
 				Assert.Equal("1", Text(game, "Canvas/LivesBar/Lives"));
 				Assert.StartsWith("18:", Text(game, "Canvas/LivesBar/Timer"));
@@ -302,6 +303,23 @@ namespace Game.Tests
 				Assert.Equal(0, PlayerPrefs.GetInt("Lives"));
 				Assert.True(game.Find<UIAskForLives>("Canvas/AskForLives").gameObject.activeSelf);
 				Assert.Equal("ProgMap", SceneManager.GetActiveScene().name);
+				Assert.Equal(0, Host.ErrorCount);
+
+				CultureInfo culture = CultureInfo.CurrentCulture;
+				try
+				{
+					CultureInfo.CurrentCulture = new CultureInfo("en-US");
+					game.Start("ProgMap");
+					PlayerPrefs.SetInt("Lives", 5);
+					game.Do("frames 2\nkey Space\nframes 2");
+					PlayerPrefs.Save();
+					CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+					game.Start("ProgMap");
+					game.Do("frames 2");
+				}
+				finally { CultureInfo.CurrentCulture = culture; }
+				Assert.Equal("4", Text(game, "Canvas/LivesBar/Lives"));
+				Assert.Matches("^(20:00|19:5)", Text(game, "Canvas/LivesBar/Timer"));
 				Assert.Equal(0, Host.ErrorCount);
 			}
 		}

@@ -129,7 +129,7 @@ namespace Game.Tests
 			}
 		}
 
-		// Login without the account file: cancelled, nothing changes.
+		// Login without the account file: cancelled, nothing changes; login refused by the cloud: no loading popup stays.
 		[Fact]
 		public void LoginWithoutAccountIsCancelled()
 		{
@@ -142,6 +142,15 @@ namespace Game.Tests
 				Assert.False(PlayerPrefs.HasKey("FacebookID"));
 				Assert.False(ProfileManager.Instance.IsFacebookLogined());
 				Assert.True(Commands.Find("Title/Facebook").activeSelf);
+				Assert.Equal(0, Host.ErrorCount);
+			}
+			// The cloud refuses the account (its user 100 has another password): the loading popup goes.
+			using (GameRun game = new GameRun("FirstScene"))
+			{
+				Account(game, Ann);
+				App42API.BuildUserService().CreateUser("100", "other", "100@players.example", new ProfileManager.UnityCallBack(RequestID.RQ_SAVEPROFILE));
+				game.Do("frames 200\ncall Title FirstScene.OnFacebook\nframes 3");
+				Assert.False(Commands.Find("Canvas/FBLoading(Clone)").activeSelf);
 				Assert.Equal(0, Host.ErrorCount);
 			}
 		}
