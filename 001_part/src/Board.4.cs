@@ -310,10 +310,11 @@ public partial class Board : MonoBehaviour {
 							BoardPosition bp01 = BoardPosition.GetBoardPosition(x + 1, y); 
 							BoardPosition bp10 = BoardPosition.GetBoardPosition(x, y + 1);
 							BoardPosition bp11 = BoardPosition.GetBoardPosition(x + 1, y + 1);
-							temp.Add(bp00); 
-							temp.Add(bp01);
-							temp.Add(bp10); 
-							temp.Add(bp11);
+							// Squares that overlap share cells, which are listed once.
+							if (!IsBoardPointInList(temp, bp00)) temp.Add(bp00); 
+							if (!IsBoardPointInList(temp, bp01)) temp.Add(bp01);
+							if (!IsBoardPointInList(temp, bp10)) temp.Add(bp10); 
+							if (!IsBoardPointInList(temp, bp11)) temp.Add(bp11);
 							bool found = false;
 							// The create position is the first swapped cell in the order bp00,
 							// bp01, bp10, bp11. When several squares match, the last one decides.

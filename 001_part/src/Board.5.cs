@@ -743,10 +743,10 @@ public partial class Board : MonoBehaviour
 		int moveLeft = GameManager.Instance.MissionMgrInstance.GetMovesLeft();
 
 		Vector3 topleft = GameManager.Instance.UIIngameInstance.transform.FindChild("ScoreBar").transform.position + new Vector3(0.5f,-0.5f,0);
-		for (int i = 0; i < moveLeft; ++i)
+		for (int i = 0; i < moveLeft && sl.Count > 0; ++i)
 		{
 			// Each remaining move scores MOVE_LEFT and is consumed through DecreseMove, one star
-			// every 0.2 s.
+			// every 0.2 s, while a colour tile is left to take a star.
 			GameManager.Instance.MissionMgrInstance.AddScore(ScoreConfig.MOVE_LEFT);
 			GameObject go = Resources.Load<GameObject>("Prefab/BonusStar");
 			GameObject star = (GameObject)Object.Instantiate(go, topleft, Quaternion.identity);

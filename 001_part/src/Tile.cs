@@ -179,6 +179,7 @@ public class Tile : MonoBehaviour
 	{
 		m_IsMoving = false;
 		m_RouteList.Clear();
+		m_RouteType.Clear();
 		m_IsToBeExplode = false;
 		m_IsExploding = false;
 		m_IsInComboList = false;

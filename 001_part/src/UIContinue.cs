@@ -14,6 +14,10 @@ public class UIContinue : MonoBehaviour {
 	}
 
 	public void OnYes() {
+		// A tap while the coin effect plays buys nothing more.
+		if(m_FlyCoin.gameObject.activeSelf) {
+			return;
+		}
 		if(GameManager.Instance.GetCoin() >= GlobalConfig.CONTINUE) {
 			// The negative amount only labels the effect; UseCoin below spends the positive
 			// constant.

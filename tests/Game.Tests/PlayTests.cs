@@ -148,7 +148,7 @@ namespace Game.Tests
 		}
 
 		// Win: the end bonus spends the moves left, stars and score are saved, the result popup shows, and
-		// the next level is unlocked on the map.
+		// the next level is unlocked on the map. With more moves left than colour tiles the bonus still ends.
 		[Fact]
 		public void WinSavesStarsAndUnlocksTheNextLevel()
 		{
@@ -169,11 +169,27 @@ namespace Game.Tests
 				Assert.Equal("0Idle", game.Find<Animator>("Map/Level2").currentState);
 				Assert.Equal(0, Host.ErrorCount);
 			}
+			string file = Path.Combine(GameRun.Root, "Assets/Resources/level/97.json");
+			LevelInfo many = LevelInfo.Load(Path.Combine(GameRun.Root, "Assets/Resources/level/5.json"));
+			many.m_LevelTarget.m_Moves = 100;
+			many.m_LevelTarget.m_TypeNeed.RemoveAt(1);
+			many.m_LevelTarget.m_Quantity.RemoveAt(1);
+			many.SaveToJson(file);
+			try
+			{
+				using (GameRun game = new GameRun("PlayScene", 97))
+				{
+					game.Do("frames 120\n" + Swap(8, 0, 8, 1) + "wait 40");
+					Assert.Equal("Level 97 complete!", Text(game, "UIIngame/Result/Title"));
+					Assert.Equal(0, Host.ErrorCount);
+				}
+			}
+			finally { File.Delete(file); }
 		}
 
 		const string LoseLevel1 = Tutorial1 + "\n" + "tap 3.504 -0.084\ntap 4.672 -0.084\nwait 3\ntap -4.672 -0.084\ntap -3.504 -0.084\nwait 3";
 
-		// Out of moves: yes with enough coins buys 5 moves for GlobalConfig.CONTINUE coins.
+		// Out of moves: yes with enough coins buys 5 moves for GlobalConfig.CONTINUE coins, once for a double tap.
 		[Fact]
 		public void ContinueBuysFiveMoves()
 		{
@@ -181,7 +197,7 @@ namespace Game.Tests
 			{
 				game.Do(LoseLevel1);
 				Assert.True(game.Find<UIContinue>("UIIngame/Continue").gameObject.activeSelf);
-				game.Do("call UIIngame/Continue UIContinue.OnYes\nwait 1.2");
+				game.Do("call UIIngame/Continue UIContinue.OnYes\nframes 2\ncall UIIngame/Continue UIContinue.OnYes\nwait 1.2");
 				Assert.Equal(100 - GlobalConfig.CONTINUE, PlayerPrefs.GetInt("Coin"));
 				Assert.Equal("5", Text(game, "UIIngame/Moves"));
 				Assert.False(Commands.Find("UIIngame/Continue").activeSelf);
