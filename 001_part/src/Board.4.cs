@@ -813,8 +813,11 @@ public partial class Board : MonoBehaviour {
 						}
 					}
 				}
+				if (done) {
+					break;
+				}
 			}
-			// A combo pair stops the scan after the current row.
+			// A combo pair stops the scan at once.
 			if (done) {
 				break;
 			}

@@ -1256,6 +1256,8 @@ public partial class Board : MonoBehaviour {
 
                 }
 
+                if (found) { break; }
+
             }
 
             if (found) { break; }

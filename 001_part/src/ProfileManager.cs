@@ -394,6 +394,9 @@ public class ProfileManager : MonoBehaviour {
 	{
 		WWW url = new WWW ("https://graph.facebook.com/" + Facebook.Unity.AccessToken.CurrentAccessToken.UserId + "/picture?type=large");
 		yield return url;
+		// A failed download keeps the cached avatar.
+		if (!string.IsNullOrEmpty (url.error))
+			yield break;
 		byte[] bytes = url.texture.EncodeToPNG();
 		System.IO.File.WriteAllBytes( GetMyAvatarFilePath (), bytes );
 		EventManager.TriggerEvent ("MyAvatarLoaded");

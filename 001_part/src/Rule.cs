@@ -94,8 +94,8 @@ public class Rule
 		for (int i = 0; i < m_Percentage.Count; i++)
 		{
 			cur += m_Percentage[i];
-			// Uses >=, so a roll of 0 always matches the first entry even when its share is 0.
-			if (cur >= rand)
+			// The roll falls in an entry's share: a roll of 0 skips entries whose share is 0.
+			if (cur > rand)
 			{
 				// Ids below 6 are colours; 6 and 7 are special tiles with colour 0. If no entry
 				// matches, type and colour keep their incoming values.

@@ -384,9 +384,8 @@ public class Tile : MonoBehaviour
 		{
 			return;
 		}
-		// This runs before the exploding/lock guard below, so it fires on every call for a colour
-		// tile.
-		if (IsColor() && (bool)ProfileManager.Instance)
+		// A colour tile is credited once: not again while it is exploding or locked.
+		if (IsColor() && (bool)ProfileManager.Instance && !m_IsExploding && !m_ExplosionLock)
 		{
 			ProfileManager.Instance.questManager.OnCandyCollected(m_Color);
 		}

@@ -46,6 +46,11 @@ public class UILevelInfo : MonoBehaviour
 		EventManager.StartListening("DataSyncComplete", OnFBLogined);
 	}
 
+	void OnDestroy ()
+	{
+		EventManager.StopListening("DataSyncComplete", OnFBLogined);
+	}
+
 	void Start ()
 	{
 		

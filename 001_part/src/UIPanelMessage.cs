@@ -86,12 +86,13 @@ public class UIPanelMessage : MonoBehaviour {
 
     public void OnFinishRequest(GameObject go, Request rq)
     {
-        // At full lives only a message is shown. The request is still finished below either way.
+        // At full lives only a message is shown, and the request is kept for later.
         if (rq.data.Equals("SendLive"))
         {
             if(GameManager.Instance.GetLives() >= GameManager.Instance.m_MaxLIves)
             {
                 m_MessageBox.Show("Save it for later, you lives is full already.");
+                return;
             }
             else
             {

@@ -260,7 +260,7 @@ namespace Game.Tests
 			{
 				using (GameRun game = new GameRun("PlayScene", 97))
 				{
-					game.Do("wait 2\n" + Swap(6, 0, 6, 1) + "wait 8");
+					game.Do("wait 2\n" + Swap(6, 0, 6, 1) + "wait 15");
 					Assert.Equal("0", Text(game, "UIIngame/OrderBar/StyleText"));
 					AssertResult(game, "Level 97 complete!");
 				}

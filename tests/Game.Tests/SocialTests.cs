@@ -244,10 +244,10 @@ namespace Game.Tests
 				Assert.Contains("to [\"102\"]: AnnLee send you a live (data SendLive", log);
 				game.Do("call " + row + " UIRequest.OnClick\nwait 1");
 				Assert.Equal("Save it for later, you lives is full already.", game.Find<Text>("Canvas/MessageBox/Text").text);
-				Assert.Null(Commands.Find(row));
-				Assert.Equal("[]", File.ReadAllText(Path.Combine(Application.persistentDataPath, "cache", "requestlist.txt")));
+				Assert.Equal("Gus Day send you a live!!", game.Find<Text>(row + "/Text").text);
+				Assert.Contains("\"from\":\"103\"", File.ReadAllText(Path.Combine(Application.persistentDataPath, "cache", "requestlist.txt")));
 				ProfileManager.Instance.CheckRequest();
-				Assert.Equal(0, ProfileManager.Instance.GetRequestCount());
+				Assert.Equal(1, ProfileManager.Instance.GetRequestCount());
 				Assert.Equal(0, Host.ErrorCount);
 			}
 		}
