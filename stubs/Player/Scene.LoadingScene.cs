@@ -23,8 +23,8 @@ namespace Player
 			tut.GetComponent<MyImageLoader>().m_Type = LoaderType.IMAGE;
 			loading.m_TutImage = tut.GetComponent<Image>();
 			// One picture per tip (GlobalConfig.sTipString has 10).
-			loading.m_TutSpritePath = new string[10];
-			for (int i = 0; i < 10; i++) loading.m_TutSpritePath[i] = "tutorial" + (i + 1);
+			loading.m_TutSpritePath = new string[GlobalConfig.sTipString.Length];
+			for (int i = 0; i < loading.m_TutSpritePath.Length; i++) loading.m_TutSpritePath[i] = "tutorial" + (i + 1);
 			loading.m_TipText = Style("Tip", root);
 		}
 	}
