@@ -47,7 +47,7 @@ namespace UnityEngine
 			return c;
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner, bool all = true)
+		internal static void StopCoroutines(MonoBehaviour owner)
 		{
 			foreach (Coroutine c in s_Coroutines)
 				if (c.m_Owner == (object)owner) c.m_Done = true;

@@ -91,15 +91,13 @@ namespace UnityEngine
 					if (on == b.m_EnabledActive) continue;
 					b.m_EnabledActive = on;
 					c.EngineEnabled(on);
-					if (!on && c is MonoBehaviour) StopCoroutines((MonoBehaviour)c, true);
+					if (!on && c is MonoBehaviour) StopCoroutines((MonoBehaviour)c);
 					Call(c, on ? "OnEnable" : "OnDisable");
 				}
 			}
 			if (children)
 				foreach (Transform t in go.transform.m_Children.ToArray()) Refresh(t.m_GameObject, true);
 		}
-
-		static void RefreshTree(GameObject go) { Refresh(go, true); }
 
 		internal static void Reparent(Transform t, Transform p)
 		{
@@ -113,7 +111,7 @@ namespace UnityEngine
 			if (p != null) p.m_Children.Add(t);
 			else if (asset) go.m_IsAsset = true;
 			else { go.m_Scene = scene ?? SceneData.ActiveOrDefault(); go.m_Scene.m_Roots.Add(go); }
-			RefreshTree(go);
+			Refresh(go);
 		}
 
 		static readonly Dictionary<string, MethodInfo> s_Methods = new Dictionary<string, MethodInfo>();
@@ -173,7 +171,7 @@ namespace UnityEngine
 				else clone.transform.position = position.Value;
 			}
 			else Place(clone);
-			RefreshTree(clone);
+			Refresh(clone);
 			return original is Component ? map[original] : clone;
 		}
 
@@ -229,12 +227,12 @@ namespace UnityEngine
 			{
 				object v = f.GetValue(from);
 				bool copy;
-				object n = CopyValue(v, f.FieldType, map, depth, out copy);
+				object n = CopyValue(v, map, depth, out copy);
 				if (copy) f.SetValue(to, n);
 			}
 		}
 
-		static object CopyValue(object v, Type type, Dictionary<Object, Object> map, int depth, out bool copy)
+		static object CopyValue(object v, Dictionary<Object, Object> map, int depth, out bool copy)
 		{
 			copy = true;
 			if (v == null) return null;
@@ -249,13 +247,13 @@ namespace UnityEngine
 			{
 				Array a = (Array)v;
 				Array r = Array.CreateInstance(vt.GetElementType(), a.Length);
-				for (int i = 0; i < a.Length; i++) { bool c; r.SetValue(CopyValue(a.GetValue(i), vt.GetElementType(), map, depth, out c), i); }
+				for (int i = 0; i < a.Length; i++) { bool c; r.SetValue(CopyValue(a.GetValue(i), map, depth, out c), i); }
 				return r;
 			}
 			if (vt.IsGenericType && vt.GetGenericTypeDefinition() == typeof(List<>))
 			{
 				IList l = (IList)v, r = (IList)Activator.CreateInstance(vt);
-				foreach (object e in l) { bool c; r.Add(CopyValue(e, vt.GetGenericArguments()[0], map, depth, out c)); }
+				foreach (object e in l) { bool c; r.Add(CopyValue(e, map, depth, out c)); }
 				return r;
 			}
 			if (vt.IsDefined(typeof(SerializableAttribute), false) && !(vt.Namespace ?? "").StartsWith("System", StringComparison.Ordinal) && depth < 7 && !typeof(Delegate).IsAssignableFrom(vt))
@@ -309,7 +307,7 @@ namespace UnityEngine
 				c.EngineEnabled(false);
 				Call(c, "OnDisable");
 			}
-			if (c is MonoBehaviour) StopCoroutines((MonoBehaviour)c, true);
+			if (c is MonoBehaviour) StopCoroutines((MonoBehaviour)c);
 			if (c.m_Awoken) Call(c, "OnDestroy");
 			c.m_Destroyed = true;
 		}
