@@ -224,9 +224,9 @@ public class Tile : MonoBehaviour
 		base.transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = null;
 		if (m_Fairy == null)
 		{
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(m_FairyPrefab, base.transform.position, Quaternion.identity);
-			gameObject.transform.parent = base.transform;
-			m_Fairy = gameObject.GetComponent<Fairy>();
+			GameObject go = (GameObject)UnityEngine.Object.Instantiate(m_FairyPrefab, base.transform.position, Quaternion.identity);
+			go.transform.parent = base.transform;
+			m_Fairy = go.GetComponent<Fairy>();
 			if (isFacebookFriend)
 			{
 				m_Fairy.SetFacebookFriend(uid);
@@ -407,8 +407,8 @@ public class Tile : MonoBehaviour
 		}
 		else if (IsIceCube())
 		{
-			GameObject gameObject = SimplePool.Spawn("FxIceBreak", base.transform.position, Quaternion.identity);
-			gameObject.GetComponent<FxIceBreak>().Play(2, 1);
+			GameObject go = SimplePool.Spawn("FxIceBreak", base.transform.position, Quaternion.identity);
+			go.GetComponent<FxIceBreak>().Play(2, 1);
 			if (m_Type == TileType.ICE_CUBE1)
 			{
 				StartCoroutine(Explode(move, target, playExplosionEffect));
@@ -959,12 +959,12 @@ public class Tile : MonoBehaviour
 		{
 			// The explosion is placed at z -0.2, in front of the tile, and returned to the pool
 			// after 1 s.
-			GameObject gameObject = SimplePool.Spawn("SingleExplosion", Vector3.zero, Quaternion.identity);
+			GameObject explosion = SimplePool.Spawn("SingleExplosion", Vector3.zero, Quaternion.identity);
 			Vector3 position = base.transform.position;
 			position.z = -0.2f;
-			gameObject.transform.position = position;
-			gameObject.GetComponent<Explosion>().PlaySingleExplosion(m_Color);
-			GameManager.Instance.BoardInstance.Despawn(gameObject, 1f);
+			explosion.transform.position = position;
+			explosion.GetComponent<Explosion>().PlaySingleExplosion(m_Color);
+			GameManager.Instance.BoardInstance.Despawn(explosion, 1f);
 		}
 		if (m_Type == TileType.CANDYBAG)
 		{
@@ -990,8 +990,8 @@ public class Tile : MonoBehaviour
 		if (IsChesire())
 		{
 			base.transform.FindChild("TileImage").GetComponent<SpriteRenderer>().enabled = false;
-			GameObject original = Resources.Load<GameObject>("Effect/FxCheshireExplosion");
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(original, base.transform.position, Quaternion.identity);
+			GameObject prefab = Resources.Load<GameObject>("Effect/FxCheshireExplosion");
+			UnityEngine.Object.Instantiate(prefab, base.transform.position, Quaternion.identity);
 			yield return Yielders.Get(0.2f);
 			GameManager.Instance.MissionMgrInstance.EnterCheshrieMode();
 			if ((bool)ProfileManager.Instance)
@@ -1210,12 +1210,12 @@ public class Tile : MonoBehaviour
 
 	public void PlayButterflyFX()
 	{
-		GameObject original = Resources.Load<GameObject>("Effect/fxButterfly");
+		GameObject prefab = Resources.Load<GameObject>("Effect/fxButterfly");
 		Vector3 position = base.transform.position;
 		position.z = -6f;
-		GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(original, position, Quaternion.identity);
+		GameObject fx = (GameObject)UnityEngine.Object.Instantiate(prefab, position, Quaternion.identity);
 		// The butterfly effect is not pooled. It is destroyed after 0.5 s.
-		UnityEngine.Object.Destroy(gameObject, 0.5f);
+		UnityEngine.Object.Destroy(fx, 0.5f);
 	}
 
 	public bool IsMoveable()
@@ -1325,19 +1325,19 @@ public class Tile : MonoBehaviour
 		SimplePool.Despawn(base.gameObject);
 	}
 
-	public void SetChesireCounter(int num)
+	public void SetChesireCounter(int turnsLeft)
 	{
 		// The label is created once and named so later FindChild lookups reuse it.
 		if (base.transform.FindChild("CheshireLabel") == null)
 		{
-			GameObject original = Resources.Load<GameObject>("Prefab/CheshireLabel");
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(original, base.transform.position + new Vector3(0f, 0f, -0.1f), Quaternion.identity);
-			gameObject.transform.parent = base.transform;
-			gameObject.name = "CheshireLabel";
+			GameObject prefab = Resources.Load<GameObject>("Prefab/CheshireLabel");
+			GameObject go = (GameObject)UnityEngine.Object.Instantiate(prefab, base.transform.position + new Vector3(0f, 0f, -0.1f), Quaternion.identity);
+			go.transform.parent = base.transform;
+			go.name = "CheshireLabel";
 		}
-		ChesireLabel component = base.transform.FindChild("CheshireLabel").GetComponent<ChesireLabel>();
-		component.SetTurnLeft(num);
-		component.SetForceReposition(true);
+		ChesireLabel label = base.transform.FindChild("CheshireLabel").GetComponent<ChesireLabel>();
+		label.SetTurnLeft(turnsLeft);
+		label.SetForceReposition(true);
 	}
 
 	public void RemoveCheshireLabel()
@@ -1366,9 +1366,9 @@ public class Tile : MonoBehaviour
 	{
 		if (m_Spider == null)
 		{
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(m_SpiderPrefab, base.transform.position, Quaternion.identity);
-			gameObject.transform.parent = base.transform;
-			m_Spider = gameObject.GetComponent<Spider>();
+			GameObject go = (GameObject)UnityEngine.Object.Instantiate(m_SpiderPrefab, base.transform.position, Quaternion.identity);
+			go.transform.parent = base.transform;
+			m_Spider = go.GetComponent<Spider>();
 		}
 	}
 
@@ -1385,12 +1385,12 @@ public class Tile : MonoBehaviour
 	{
 		if (m_Fairy == null)
 		{
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(m_FairyPrefab, base.transform.position, Quaternion.identity);
-			gameObject.transform.parent = base.transform;
-			m_Fairy = gameObject.GetComponent<Fairy>();
+			GameObject go = (GameObject)UnityEngine.Object.Instantiate(m_FairyPrefab, base.transform.position, Quaternion.identity);
+			go.transform.parent = base.transform;
+			m_Fairy = go.GetComponent<Fairy>();
 			if (!GameManager.Instance.BoardInstance.m_EditorMode)
 			{
-				GameManager.Instance.MissionMgrInstance.SetFairyTile(gameObject.GetComponent<Fairy>());
+				GameManager.Instance.MissionMgrInstance.SetFairyTile(go.GetComponent<Fairy>());
 			}
 		}
 		else
@@ -1404,9 +1404,9 @@ public class Tile : MonoBehaviour
 	{
 		if (m_CreamCake == null)
 		{
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(m_CreamCakePrefab, base.transform.position, Quaternion.identity);
-			gameObject.transform.parent = base.transform;
-			m_CreamCake = gameObject.GetComponent<CreamCake>();
+			GameObject go = (GameObject)UnityEngine.Object.Instantiate(m_CreamCakePrefab, base.transform.position, Quaternion.identity);
+			go.transform.parent = base.transform;
+			m_CreamCake = go.GetComponent<CreamCake>();
 			// Called after m_Type is set in SetTile, so the cake stage matches the new type.
 			if (m_Type == TileType.CREAMCAKE_1)
 			{
@@ -1428,9 +1428,9 @@ public class Tile : MonoBehaviour
 	{
 		if (m_Spider == null)
 		{
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(m_CandyBagPrefab, base.transform.position, Quaternion.identity);
-			gameObject.transform.parent = base.transform;
-			m_CandyBag = gameObject.GetComponent<CandyBag>();
+			GameObject go = (GameObject)UnityEngine.Object.Instantiate(m_CandyBagPrefab, base.transform.position, Quaternion.identity);
+			go.transform.parent = base.transform;
+			m_CandyBag = go.GetComponent<CandyBag>();
 			m_CandyBag.SetColor(m_Color);
 		}
 	}
@@ -1466,9 +1466,9 @@ public class Tile : MonoBehaviour
 	{
 		if (m_JellySplash == null)
 		{
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(m_JellySplashPrefab, base.transform.position, Quaternion.identity);
-			gameObject.transform.parent = base.transform;
-			m_JellySplash = gameObject.GetComponent<JellySplash>();
+			GameObject go = (GameObject)UnityEngine.Object.Instantiate(m_JellySplashPrefab, base.transform.position, Quaternion.identity);
+			go.transform.parent = base.transform;
+			m_JellySplash = go.GetComponent<JellySplash>();
 		}
 	}
 
