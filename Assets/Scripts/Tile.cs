@@ -184,13 +184,13 @@ public class Tile : MonoBehaviour
 		m_IsExploding = false;
 		m_IsInComboList = false;
 		m_IsWaitingExplosionTwice = false;
-		base.transform.localScale = new Vector3(1f, 1f, 1f);
-		base.GetComponent<Animator>().enabled = true;
-		base.GetComponent<Animator>().ResetTrigger("Random");
+		transform.localScale = new Vector3(1f, 1f, 1f);
+		GetComponent<Animator>().enabled = true;
+		GetComponent<Animator>().ResetTrigger("Random");
 		// The animator reset is skipped in playtest and when no GameManager exists.
-		if ((bool)GameManager.Instance && !GameManager.Instance.BoardInstance.IsPlaytest)
+		if (GameManager.Instance && !GameManager.Instance.BoardInstance.IsPlaytest)
 		{
-			base.GetComponent<Animator>().Play("reset", 0, 0f);
+			GetComponent<Animator>().Play("reset", 0, 0f);
 		}
 		EnableMask();
 	}
@@ -221,11 +221,11 @@ public class Tile : MonoBehaviour
 		}
 		m_Type = TileType.FAIRY;
 		m_Color = 0;
-		base.transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = null;
+		transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = null;
 		if (m_Fairy == null)
 		{
-			GameObject go = (GameObject)UnityEngine.Object.Instantiate(m_FairyPrefab, base.transform.position, Quaternion.identity);
-			go.transform.parent = base.transform;
+			GameObject go = (GameObject)UnityEngine.Object.Instantiate(m_FairyPrefab, transform.position, Quaternion.identity);
+			go.transform.parent = transform;
 			m_Fairy = go.GetComponent<Fairy>();
 			if (isFacebookFriend)
 			{
@@ -267,71 +267,71 @@ public class Tile : MonoBehaviour
 		switch (type)
 		{
 		case TileType.COLOR:
-			base.transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = m_NormalSprites[color];
+			transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = m_NormalSprites[color];
 			break;
 		case TileType.VERTICAL:
-			base.transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = m_VerticalSprites[color];
+			transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = m_VerticalSprites[color];
 			break;
 		case TileType.HORIZONAL:
-			base.transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = m_HorizonalSprites[color];
+			transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = m_HorizonalSprites[color];
 			break;
 		case TileType.WRAPPED:
-			base.transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = m_WrappedSprites[color];
+			transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = m_WrappedSprites[color];
 			break;
 		case TileType.BOMB:
-			base.transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = m_BombSprites;
+			transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = m_BombSprites;
 			// -1 marks a tile with no colour.
 			m_Color = -1;
 			break;
 		case TileType.BUTTERFLY:
-			base.transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = m_ButterFlySprites;
+			transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = m_ButterFlySprites;
 			m_Color = -1;
 			break;
 		case TileType.NUTELLA:
-			base.transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = m_NutellaSprites;
+			transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = m_NutellaSprites;
 			m_Color = -1;
 			break;
 		case TileType.SPIDER:
-			base.transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = null;
+			transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = null;
 			m_Color = -1;
 			AddSpiderTile();
 			break;
 		case TileType.ICE_CUBE1:
-			base.transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = m_IceCubeSprite[0];
+			transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = m_IceCubeSprite[0];
 			m_Color = -1;
 			break;
 		case TileType.ICE_CUBE2:
-			base.transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = m_IceCubeSprite[1];
+			transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = m_IceCubeSprite[1];
 			m_Color = -1;
 			break;
 		case TileType.ICE_CUBE3:
-			base.transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = m_IceCubeSprite[2];
+			transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = m_IceCubeSprite[2];
 			m_Color = -1;
 			break;
 		case TileType.ICE_CUBE4:
-			base.transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = m_IceCubeSprite[3];
+			transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = m_IceCubeSprite[3];
 			m_Color = -1;
 			break;
 		case TileType.JAM:
-			base.transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = m_JamSprite;
+			transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = m_JamSprite;
 			m_Color = -1;
 			break;
 		case TileType.RANDOM:
-			base.transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = m_RandomSprite;
+			transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = m_RandomSprite;
 			m_Color = -1;
 			break;
 		case TileType.CREAMCAKE_1:
-			base.transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = null;
+			transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = null;
 			AddCreamCake();
 			m_Color = -1;
 			break;
 		case TileType.CREAMCAKE_2:
-			base.transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = null;
+			transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = null;
 			AddCreamCake();
 			m_Color = -1;
 			break;
 		case TileType.CREAMCAKE_3:
-			base.transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = null;
+			transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = null;
 			AddCreamCake();
 			m_Color = -1;
 			break;
@@ -352,19 +352,19 @@ public class Tile : MonoBehaviour
 				color = 0;
 			}
 			m_Color = color;
-			base.transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = m_ChesireSprite;
+			transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = m_ChesireSprite;
 			SetChesireCounter(color);
 			break;
 		case TileType.CHOCOLATE:
-			base.transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = m_ChocolateSprite;
+			transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = m_ChocolateSprite;
 			break;
 		case TileType.CHOCOLATE_BALL:
-			base.transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = m_ChocolateBallSprite;
+			transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = m_ChocolateBallSprite;
 			// 6 lies outside the 0–5 range of normal colours picked by coChangeColor.
 			m_Color = 6;
 			break;
 		case TileType.FAIRY:
-			base.transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = null;
+			transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = null;
 			AddFairy();
 			break;
 		}
@@ -385,7 +385,7 @@ public class Tile : MonoBehaviour
 			return;
 		}
 		// A colour tile is credited once: not again while it is exploding or locked.
-		if (IsColor() && (bool)ProfileManager.Instance && !m_IsExploding && !m_ExplosionLock)
+		if (IsColor() && ProfileManager.Instance && !m_IsExploding && !m_ExplosionLock)
 		{
 			ProfileManager.Instance.questManager.OnCandyCollected(m_Color);
 		}
@@ -407,12 +407,12 @@ public class Tile : MonoBehaviour
 		}
 		else if (IsIceCube())
 		{
-			GameObject go = SimplePool.Spawn("FxIceBreak", base.transform.position, Quaternion.identity);
+			GameObject go = SimplePool.Spawn("FxIceBreak", transform.position, Quaternion.identity);
 			go.GetComponent<FxIceBreak>().Play(2, 1);
 			if (m_Type == TileType.ICE_CUBE1)
 			{
 				StartCoroutine(Explode(move, target, playExplosionEffect));
-				if ((bool)ProfileManager.Instance)
+				if (ProfileManager.Instance)
 				{
 					ProfileManager.Instance.questManager.OnIceCubeCollected();
 				}
@@ -427,7 +427,7 @@ public class Tile : MonoBehaviour
 			if (m_Type == TileType.CREAMCAKE_3)
 			{
 				StartCoroutine(Explode(move, target, playExplosionEffect));
-				if ((bool)ProfileManager.Instance)
+				if (ProfileManager.Instance)
 				{
 					ProfileManager.Instance.questManager.OnCreamCakeCollected();
 				}
@@ -460,7 +460,7 @@ public class Tile : MonoBehaviour
 			m_JellySplash.PlayExplosion(1);
 		}
 		yield return Yielders.EndOfFrame;
-		yield return StartCoroutine(GameManager.Instance.BoardInstance.SpawnRandomJelly(base.transform.position));
+		yield return StartCoroutine(GameManager.Instance.BoardInstance.SpawnRandomJelly(transform.position));
 		yield return Yielders.EndOfFrame;
 		m_IsExploding = false;
 		yield return Yielders.EndOfFrame;
@@ -495,15 +495,15 @@ public class Tile : MonoBehaviour
 		{
 		case TileType.ICE_CUBE2:
 			SetTile(TileType.ICE_CUBE1);
-			SimplePool.Spawn("FxIceBreak", base.transform.position, Quaternion.identity);
+			SimplePool.Spawn("FxIceBreak", transform.position, Quaternion.identity);
 			break;
 		case TileType.ICE_CUBE3:
 			SetTile(TileType.ICE_CUBE2);
-			SimplePool.Spawn("FxIceBreak", base.transform.position, Quaternion.identity);
+			SimplePool.Spawn("FxIceBreak", transform.position, Quaternion.identity);
 			break;
 		case TileType.ICE_CUBE4:
 			SetTile(TileType.ICE_CUBE3);
-			SimplePool.Spawn("FxIceBreak", base.transform.position, Quaternion.identity);
+			SimplePool.Spawn("FxIceBreak", transform.position, Quaternion.identity);
 			break;
 		}
 		yield return Yielders.EndOfFrame;
@@ -549,7 +549,7 @@ public class Tile : MonoBehaviour
 		{
 			if (!m_IsWaitingExplosionTwice)
 			{
-				base.transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = m_NormalSprites[m_Color];
+				transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sprite = m_NormalSprites[m_Color];
 				m_IsToBeExplode = true;
 				m_IsWaitingExplosionTwice = true;
 				saveOwer = m_CellOwner;
@@ -569,7 +569,7 @@ public class Tile : MonoBehaviour
 				saveOwer = m_CellOwner;
 				m_CellOwner = null;
 				m_IsWaitingExplosionTwice = false;
-				if ((bool)m_SoundExplosionTwice)
+				if (m_SoundExplosionTwice)
 				{
 					m_SoundExplosionTwice = null;
 				}
@@ -604,7 +604,7 @@ public class Tile : MonoBehaviour
 		if (m_Type == TileType.CHOCOLATE_BALL)
 		{
 			SoundManager.Instance.PlayChocolate();
-			if ((bool)ProfileManager.Instance)
+			if (ProfileManager.Instance)
 			{
 				ProfileManager.Instance.questManager.OnChocoBallCollected();
 			}
@@ -635,9 +635,9 @@ public class Tile : MonoBehaviour
 		int orderID = 0;
 		if (move)
 		{
-			Transform image = base.transform.FindChild("TileImage");
+			Transform image = transform.FindChild("TileImage");
 			image.GetComponent<SpriteRenderer>().material.color = new Color(255f, 255f, 255f, 255f);
-			Vector3 startPos = base.transform.position;
+			Vector3 startPos = transform.position;
 			targetPos = target;
 			float time = 0f;
 			// The Lerp factor time * 2.5 reaches 1 at 0.4 s. In playtest, time jumps by 0.4 per
@@ -652,7 +652,7 @@ public class Tile : MonoBehaviour
 				{
 					time += Time.deltaTime;
 				}
-				base.transform.position = Vector3.Lerp(startPos, target, time * 2.5f);
+				transform.position = Vector3.Lerp(startPos, target, time * 2.5f);
 				yield return Yielders.EndOfFrame;
 			}
 			image.GetComponent<SpriteRenderer>().material.color = new Color(1f, 1f, 1f, 1f);
@@ -701,7 +701,7 @@ public class Tile : MonoBehaviour
 		// again.
 		if (!m_IsWaitingExplosionTwice)
 		{
-			SimplePool.Despawn(base.gameObject);
+			SimplePool.Despawn(gameObject);
 		}
 	}
 
@@ -737,7 +737,7 @@ public class Tile : MonoBehaviour
 			// Consecutive route points closer than 0.1 apart collapse into one node whose wait
 			// counts them. For example, route [A, A, A, B] with the tile already at A gives node
 			// (A, wait 3) and then node (B, wait 0).
-			if ((i == 0 && (base.transform.position - m_RouteList[i]).magnitude < 0.1f) || (i > 0 && (m_RouteList[i] - m_RouteList[i - 1]).magnitude < 0.1f))
+			if ((i == 0 && (transform.position - m_RouteList[i]).magnitude < 0.1f) || (i > 0 && (m_RouteList[i] - m_RouteList[i - 1]).magnitude < 0.1f))
 			{
 				wait++;
 				int j;
@@ -764,9 +764,9 @@ public class Tile : MonoBehaviour
 					// copy, parented to it, starts one cell above the destination. When the fall
 					// ends, the tile jumps to the destination and carries any leftover offset with
 					// it.
-					Vector3 target = base.transform.position - new Vector3(0f, Board.m_CellSize, 0f);
-					Vector3 direction = target - base.transform.position;
-					Vector3 start = base.transform.position;
+					Vector3 target = transform.position - new Vector3(0f, Board.m_CellSize, 0f);
+					Vector3 direction = target - transform.position;
+					Vector3 start = transform.position;
 					if (k > 0)
 					{
 						target = routeRuntime[k - 1].position - new Vector3(0f, Board.m_CellSize, 0f);
@@ -775,8 +775,8 @@ public class Tile : MonoBehaviour
 					}
 					// The offset (position - start) lines the ghost up with how far the tile has
 					// already moved, so both copies keep the same progress.
-					GameObject shadowTile = SimplePool.Spawn("Tile", routeRuntime[k].position + new Vector3(0f, Board.m_CellSize, 0f) + (base.transform.position - start), Quaternion.identity);
-					shadowTile.transform.parent = base.transform;
+					GameObject shadowTile = SimplePool.Spawn("Tile", routeRuntime[k].position + new Vector3(0f, Board.m_CellSize, 0f) + (transform.position - start), Quaternion.identity);
+					shadowTile.transform.parent = transform;
 					if (IsFairy())
 					{
 						shadowTile.GetComponent<Tile>().SetAsFairy(m_Fairy.m_IsFacebookFriend, m_Fairy.m_Uid, m_Fairy.m_Type);
@@ -790,21 +790,21 @@ public class Tile : MonoBehaviour
 					{
 						// Speed is reset only at 707 and grows by m_Accelerator (20) per second
 						// across all segments, so later segments run faster than earlier ones.
-						base.transform.position = base.transform.position + m_Speed * direction * Time.deltaTime;
+						transform.position = transform.position + m_Speed * direction * Time.deltaTime;
 						m_Speed += m_Accelerator * Time.deltaTime;
 						// The reach test compares the distance covered from start, so an overshoot
 						// also ends the segment.
-						if ((base.transform.position - start).magnitude >= (target - start).magnitude)
+						if ((transform.position - start).magnitude >= (target - start).magnitude)
 						{
 							reached = true;
 						}
 						if (k == routeRuntime.Count - 1 && reached)
 						{
-							base.transform.position = target;
+							transform.position = target;
 						}
 						yield return Yielders.EndOfFrame;
 					}
-					base.transform.position = routeRuntime[k].position + (base.transform.position - target);
+					transform.position = routeRuntime[k].position + (transform.position - target);
 					// Unparent before despawning so the pooled ghost does not stay attached to
 					// this tile.
 					shadowTile.transform.parent = null;
@@ -813,8 +813,8 @@ public class Tile : MonoBehaviour
 				else
 				{
 					Vector3 target = routeRuntime[k].position;
-					Vector3 direction = target - base.transform.position;
-					Vector3 start = base.transform.position;
+					Vector3 direction = target - transform.position;
+					Vector3 start = transform.position;
 					if (k > 0)
 					{
 						direction = (target - routeRuntime[k - 1].position).normalized;
@@ -823,23 +823,23 @@ public class Tile : MonoBehaviour
 					bool reached = false;
 					while (!reached)
 					{
-						base.transform.position = base.transform.position + m_Speed * direction * Time.deltaTime;
+						transform.position = transform.position + m_Speed * direction * Time.deltaTime;
 						m_Speed += m_Accelerator * Time.deltaTime;
-						if ((base.transform.position - start).magnitude >= (target - start).magnitude)
+						if ((transform.position - start).magnitude >= (target - start).magnitude)
 						{
 							reached = true;
 							if (k == routeRuntime.Count - 1)
 							{
-								base.transform.position = target;
+								transform.position = target;
 							}
 							else if (routeRuntime[k + 1].delay == 0)
 							{
 								// The overshoot past this node carries on along the next segment,
 								// so motion stays continuous. This applies only when the next node
 								// has no wait.
-								float over = (base.transform.position - start).magnitude - (target - start).magnitude;
+								float over = (transform.position - start).magnitude - (target - start).magnitude;
 								Vector3 toward = (routeRuntime[k + 1].position - target).normalized;
-								base.transform.position = target + over * toward.normalized;
+								transform.position = target + over * toward.normalized;
 							}
 						}
 						yield return Yielders.EndOfFrame;
@@ -860,7 +860,7 @@ public class Tile : MonoBehaviour
 		{
 			if (!GameManager.Instance.BoardInstance.IsPlaytest)
 			{
-				base.GetComponent<Animator>().Play("endMove", 0, 0f);
+				GetComponent<Animator>().Play("endMove", 0, 0f);
 			}
 			SoundManager.Instance.PlayCandyDropDown();
 		}
@@ -960,7 +960,7 @@ public class Tile : MonoBehaviour
 			// The explosion is placed at z -0.2, in front of the tile, and returned to the pool
 			// after 1 s.
 			GameObject explosion = SimplePool.Spawn("SingleExplosion", Vector3.zero, Quaternion.identity);
-			Vector3 position = base.transform.position;
+			Vector3 position = transform.position;
 			position.z = -0.2f;
 			explosion.transform.position = position;
 			explosion.GetComponent<Explosion>().PlaySingleExplosion(m_Color);
@@ -989,12 +989,12 @@ public class Tile : MonoBehaviour
 		}
 		if (IsChesire())
 		{
-			base.transform.FindChild("TileImage").GetComponent<SpriteRenderer>().enabled = false;
+			transform.FindChild("TileImage").GetComponent<SpriteRenderer>().enabled = false;
 			GameObject prefab = Resources.Load<GameObject>("Effect/FxCheshireExplosion");
-			UnityEngine.Object.Instantiate(prefab, base.transform.position, Quaternion.identity);
+			UnityEngine.Object.Instantiate(prefab, transform.position, Quaternion.identity);
 			yield return Yielders.Get(0.2f);
 			GameManager.Instance.MissionMgrInstance.EnterCheshrieMode();
-			if ((bool)ProfileManager.Instance)
+			if (ProfileManager.Instance)
 			{
 				ProfileManager.Instance.questManager.OnCheshireCollected();
 			}
@@ -1004,8 +1004,8 @@ public class Tile : MonoBehaviour
 			GameManager.Instance.MissionMgrInstance.OnTileEarn(m_Type, m_Color, orderid, cheshireMode);
 		}
 		// The sprite is re-enabled before despawning so a pooled instance reused later is visible.
-		base.transform.FindChild("TileImage").GetComponent<SpriteRenderer>().enabled = true;
-		SimplePool.Despawn(base.gameObject);
+		transform.FindChild("TileImage").GetComponent<SpriteRenderer>().enabled = true;
+		SimplePool.Despawn(gameObject);
 		IsFlying = false;
 		GameManager.Instance.BoardInstance.FishFlying--;
 	}
@@ -1039,7 +1039,7 @@ public class Tile : MonoBehaviour
 		SoundManager.Instance.PlayMatchWrong();
 		if (!GameManager.Instance.BoardInstance.IsPlaytest)
 		{
-			base.GetComponent<Animator>().SetTrigger("MissUp");
+			GetComponent<Animator>().SetTrigger("MissUp");
 		}
 	}
 
@@ -1048,7 +1048,7 @@ public class Tile : MonoBehaviour
 		SoundManager.Instance.PlayMatchWrong();
 		if (!GameManager.Instance.BoardInstance.IsPlaytest)
 		{
-			base.GetComponent<Animator>().SetTrigger("MissDown");
+			GetComponent<Animator>().SetTrigger("MissDown");
 		}
 	}
 
@@ -1057,7 +1057,7 @@ public class Tile : MonoBehaviour
 		SoundManager.Instance.PlayMatchWrong();
 		if (!GameManager.Instance.BoardInstance.IsPlaytest)
 		{
-			base.GetComponent<Animator>().SetTrigger("MissLeft");
+			GetComponent<Animator>().SetTrigger("MissLeft");
 		}
 	}
 
@@ -1066,7 +1066,7 @@ public class Tile : MonoBehaviour
 		SoundManager.Instance.PlayMatchWrong();
 		if (!GameManager.Instance.BoardInstance.IsPlaytest)
 		{
-			base.GetComponent<Animator>().SetTrigger("MissRight");
+			GetComponent<Animator>().SetTrigger("MissRight");
 		}
 	}
 
@@ -1074,7 +1074,7 @@ public class Tile : MonoBehaviour
 	{
 		if (!GameManager.Instance.BoardInstance.IsPlaytest)
 		{
-			base.GetComponent<Animator>().SetTrigger("ComboAppear");
+			GetComponent<Animator>().SetTrigger("ComboAppear");
 		}
 		if (IsStripped())
 		{
@@ -1090,7 +1090,7 @@ public class Tile : MonoBehaviour
 	{
 		if (!GameManager.Instance.BoardInstance.IsPlaytest)
 		{
-			base.GetComponent<Animator>().SetTrigger("ExplosionWaiting");
+			GetComponent<Animator>().SetTrigger("ExplosionWaiting");
 		}
 	}
 
@@ -1098,7 +1098,7 @@ public class Tile : MonoBehaviour
 	{
 		if (!GameManager.Instance.BoardInstance.IsPlaytest)
 		{
-			base.GetComponent<Animator>().SetTrigger("Explosion");
+			GetComponent<Animator>().SetTrigger("Explosion");
 		}
 	}
 
@@ -1106,8 +1106,8 @@ public class Tile : MonoBehaviour
 	{
 		if (!GameManager.Instance.BoardInstance.IsPlaytest)
 		{
-			base.GetComponent<Animator>().SetBool("SelfieLoop", false);
-			base.GetComponent<Animator>().SetTrigger("Selfie");
+			GetComponent<Animator>().SetBool("SelfieLoop", false);
+			GetComponent<Animator>().SetTrigger("Selfie");
 		}
 	}
 
@@ -1115,8 +1115,8 @@ public class Tile : MonoBehaviour
 	{
 		if (!GameManager.Instance.BoardInstance.IsPlaytest)
 		{
-			base.GetComponent<Animator>().SetBool("SelfieLoop", true);
-			base.GetComponent<Animator>().SetTrigger("Selfie");
+			GetComponent<Animator>().SetBool("SelfieLoop", true);
+			GetComponent<Animator>().SetTrigger("Selfie");
 		}
 	}
 
@@ -1124,7 +1124,7 @@ public class Tile : MonoBehaviour
 	{
 		if (!GameManager.Instance.BoardInstance.IsPlaytest)
 		{
-			base.GetComponent<Animator>().SetBool("SelfieLoop", false);
+			GetComponent<Animator>().SetBool("SelfieLoop", false);
 		}
 	}
 
@@ -1173,15 +1173,15 @@ public class Tile : MonoBehaviour
 		{
 			return m_RouteList[m_RouteList.Count - 1];
 		}
-		return base.transform.position;
+		return transform.position;
 	}
 
 	public void DisableMask()
 	{
 		// A flying tile switches to the default material and sorting order 10 to draw above the
 		// board. EnableMask restores the masked material and order 0.
-		base.transform.FindChild("TileImage").GetComponent<SpriteRenderer>().material = Resources.Load<Material>("Materials/SpriteDefault");
-		base.transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sortingOrder = 10;
+		transform.FindChild("TileImage").GetComponent<SpriteRenderer>().material = Resources.Load<Material>("Materials/SpriteDefault");
+		transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sortingOrder = 10;
 		if (m_CreamCake != null)
 		{
 			m_CreamCake.GetComponent<Renderer>().sortingOrder = 10;
@@ -1191,8 +1191,8 @@ public class Tile : MonoBehaviour
 
 	public void EnableMask()
 	{
-		base.transform.FindChild("TileImage").GetComponent<SpriteRenderer>().material = Resources.Load<Material>("Materials/SpriteWithMask");
-		base.transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sortingOrder = 0;
+		transform.FindChild("TileImage").GetComponent<SpriteRenderer>().material = Resources.Load<Material>("Materials/SpriteWithMask");
+		transform.FindChild("TileImage").GetComponent<SpriteRenderer>().sortingOrder = 0;
 		if (m_CreamCake != null)
 		{
 			m_CreamCake.GetComponent<Renderer>().sortingOrder = 0;
@@ -1204,14 +1204,14 @@ public class Tile : MonoBehaviour
 	{
 		if (!GameManager.Instance.BoardInstance.IsPlaytest)
 		{
-			base.GetComponent<Animator>().Play("comboNote", 0, 0f);
+			GetComponent<Animator>().Play("comboNote", 0, 0f);
 		}
 	}
 
 	public void PlayButterflyFX()
 	{
 		GameObject prefab = Resources.Load<GameObject>("Effect/fxButterfly");
-		Vector3 position = base.transform.position;
+		Vector3 position = transform.position;
 		position.z = -6f;
 		GameObject fx = (GameObject)UnityEngine.Object.Instantiate(prefab, position, Quaternion.identity);
 		// The butterfly effect is not pooled. It is destroyed after 0.5 s.
@@ -1300,8 +1300,8 @@ public class Tile : MonoBehaviour
 
 	private IEnumerator ChesireTakeDownRoutine()
 	{
-		Vector3 start = base.transform.position;
-		Vector3 target = base.transform.position - new Vector3(0f, Board.m_CellSize);
+		Vector3 start = transform.position;
+		Vector3 target = transform.position - new Vector3(0f, Board.m_CellSize);
 		float mul = 1f;
 		if (!Mathf.Approximately(start.x, target.x) && !Mathf.Approximately(start.y, target.y))
 		{
@@ -1313,38 +1313,38 @@ public class Tile : MonoBehaviour
 		{
 			// The factor climbs 8 * mul per second, so the drop takes about 1/8 s when mul is 1.
 			time += Time.deltaTime * 8f * mul;
-			base.transform.position = Vector3.Lerp(start, move_target, time);
+			transform.position = Vector3.Lerp(start, move_target, time);
 			yield return Yielders.EndOfFrame;
 		}
-		base.transform.position = target;
-		SimplePool.Despawn(base.gameObject);
+		transform.position = target;
+		SimplePool.Despawn(gameObject);
 	}
 
 	public void ChesireTakeDown()
 	{
-		SimplePool.Despawn(base.gameObject);
+		SimplePool.Despawn(gameObject);
 	}
 
 	public void SetChesireCounter(int turnsLeft)
 	{
 		// The label is created once and named so later FindChild lookups reuse it.
-		if (base.transform.FindChild("CheshireLabel") == null)
+		if (transform.FindChild("CheshireLabel") == null)
 		{
 			GameObject prefab = Resources.Load<GameObject>("Prefab/CheshireLabel");
-			GameObject go = (GameObject)UnityEngine.Object.Instantiate(prefab, base.transform.position + new Vector3(0f, 0f, -0.1f), Quaternion.identity);
-			go.transform.parent = base.transform;
+			GameObject go = (GameObject)UnityEngine.Object.Instantiate(prefab, transform.position + new Vector3(0f, 0f, -0.1f), Quaternion.identity);
+			go.transform.parent = transform;
 			go.name = "CheshireLabel";
 		}
-		ChesireLabel label = base.transform.FindChild("CheshireLabel").GetComponent<ChesireLabel>();
+		ChesireLabel label = transform.FindChild("CheshireLabel").GetComponent<ChesireLabel>();
 		label.SetTurnLeft(turnsLeft);
 		label.SetForceReposition(true);
 	}
 
 	public void RemoveCheshireLabel()
 	{
-		if (base.transform.FindChild("CheshireLabel") != null)
+		if (transform.FindChild("CheshireLabel") != null)
 		{
-			UnityEngine.Object.Destroy(base.transform.FindChild("CheshireLabel").gameObject);
+			UnityEngine.Object.Destroy(transform.FindChild("CheshireLabel").gameObject);
 		}
 	}
 
@@ -1366,8 +1366,8 @@ public class Tile : MonoBehaviour
 	{
 		if (m_Spider == null)
 		{
-			GameObject go = (GameObject)UnityEngine.Object.Instantiate(m_SpiderPrefab, base.transform.position, Quaternion.identity);
-			go.transform.parent = base.transform;
+			GameObject go = (GameObject)UnityEngine.Object.Instantiate(m_SpiderPrefab, transform.position, Quaternion.identity);
+			go.transform.parent = transform;
 			m_Spider = go.GetComponent<Spider>();
 		}
 	}
@@ -1385,8 +1385,8 @@ public class Tile : MonoBehaviour
 	{
 		if (m_Fairy == null)
 		{
-			GameObject go = (GameObject)UnityEngine.Object.Instantiate(m_FairyPrefab, base.transform.position, Quaternion.identity);
-			go.transform.parent = base.transform;
+			GameObject go = (GameObject)UnityEngine.Object.Instantiate(m_FairyPrefab, transform.position, Quaternion.identity);
+			go.transform.parent = transform;
 			m_Fairy = go.GetComponent<Fairy>();
 			if (!GameManager.Instance.BoardInstance.m_EditorMode)
 			{
@@ -1404,8 +1404,8 @@ public class Tile : MonoBehaviour
 	{
 		if (m_CreamCake == null)
 		{
-			GameObject go = (GameObject)UnityEngine.Object.Instantiate(m_CreamCakePrefab, base.transform.position, Quaternion.identity);
-			go.transform.parent = base.transform;
+			GameObject go = (GameObject)UnityEngine.Object.Instantiate(m_CreamCakePrefab, transform.position, Quaternion.identity);
+			go.transform.parent = transform;
 			m_CreamCake = go.GetComponent<CreamCake>();
 			// Called after m_Type is set in SetTile, so the cake stage matches the new type.
 			if (m_Type == TileType.CREAMCAKE_1)
@@ -1428,8 +1428,8 @@ public class Tile : MonoBehaviour
 	{
 		if (m_Spider == null)
 		{
-			GameObject go = (GameObject)UnityEngine.Object.Instantiate(m_CandyBagPrefab, base.transform.position, Quaternion.identity);
-			go.transform.parent = base.transform;
+			GameObject go = (GameObject)UnityEngine.Object.Instantiate(m_CandyBagPrefab, transform.position, Quaternion.identity);
+			go.transform.parent = transform;
 			m_CandyBag = go.GetComponent<CandyBag>();
 			m_CandyBag.SetColor(m_Color);
 		}
@@ -1466,8 +1466,8 @@ public class Tile : MonoBehaviour
 	{
 		if (m_JellySplash == null)
 		{
-			GameObject go = (GameObject)UnityEngine.Object.Instantiate(m_JellySplashPrefab, base.transform.position, Quaternion.identity);
-			go.transform.parent = base.transform;
+			GameObject go = (GameObject)UnityEngine.Object.Instantiate(m_JellySplashPrefab, transform.position, Quaternion.identity);
+			go.transform.parent = transform;
 			m_JellySplash = go.GetComponent<JellySplash>();
 		}
 	}
@@ -1483,7 +1483,7 @@ public class Tile : MonoBehaviour
 
 	public void PutItDown()
 	{
-		if ((bool)m_JellySplash)
+		if (m_JellySplash)
 		{
 			m_JellySplash.GetComponent<MeshRenderer>().sortingOrder = 0;
 		}
@@ -1519,7 +1519,7 @@ public class Tile : MonoBehaviour
 	public IEnumerator coChangeColor()
 	{
 		yield return Yielders.EndOfFrame;
-		base.GetComponent<Animator>().SetTrigger("Random");
+		GetComponent<Animator>().SetTrigger("Random");
 		yield return Yielders.Get(0.2f);
 		int old = m_Color;
 		// Random.Range with ints excludes the upper bound, so the roll is 0–5. Rerolling until the
