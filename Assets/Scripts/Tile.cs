@@ -198,7 +198,7 @@ public class Tile : MonoBehaviour
 	public void SetAsFairy(bool isFacebookFriend, string uid, int type)
 	{
 		// Attachments are torn down while m_Type still holds the old type, because each check
-		// reads it. This must stay before the assignment at 216.
+		// reads it. This must stay before the m_Type assignment below.
 		if (m_Type == TileType.JELLY_SPLASH)
 		{
 			RemoveJellySplashTile();
@@ -240,7 +240,7 @@ public class Tile : MonoBehaviour
 
 	public void SetTile(TileType type, int color = 0)
 	{
-		// Same teardown as SetAsFairy, and it must precede the type assignment at 257 for the same
+		// Same teardown as SetAsFairy, and it must precede the type assignment below for the same
 		// reason.
 		if (m_Type == TileType.JELLY_SPLASH)
 		{
@@ -542,7 +542,7 @@ public class Tile : MonoBehaviour
 		// it still need the cell position.
 		Cell saveOwer = null;
 		// A wrapped tile explodes in two passes. The first pass shows the plain sprite, keeps its
-		// cell and stays alive (see 662). The second pass frees the cell. StartExplode ignores
+		// cell and stays alive (see the end). The second pass frees the cell. StartExplode ignores
 		// calls while m_IsExploding, so the second pass can only start after the first coroutine
 		// has finished.
 		if (IsWrapped())
@@ -788,7 +788,7 @@ public class Tile : MonoBehaviour
 					bool reached = false;
 					while (!reached)
 					{
-						// Speed is reset only at 707 and grows by m_Accelerator (20) per second
+						// Speed is reset only once per route and grows by m_Accelerator (20) per second
 						// across all segments, so later segments run faster than earlier ones.
 						transform.position = transform.position + m_Speed * direction * Time.deltaTime;
 						m_Speed += m_Accelerator * Time.deltaTime;
