@@ -666,11 +666,7 @@ public class Tile : MonoBehaviour
 		{
 			if (move)
 			{
-				if (GameManager.Instance.BoardInstance.IsPlaytest)
-				{
-					m_DelayFly = m_DelayFly;
-				}
-				else
+				if (!GameManager.Instance.BoardInstance.IsPlaytest)
 				{
 					// m_DelayFly is static and grows by 0.1 for each moved tile that will be
 					// earned, which staggers their flights. Starting from 0, the third such tile
@@ -850,7 +846,7 @@ public class Tile : MonoBehaviour
 			// A wait node pauses for half a cell's travel time per counted wait, at the current
 			// speed. With a cell size of 1, speed 8 and wait 3, the pause is 1 / 8 * 3 / 2 =
 			// 0.1875 s.
-			yield return Yielders.Get(Board.m_CellSize / m_Speed * (float)routeRuntime[k].delay / 2f);
+			yield return Yielders.Get(Board.m_CellSize / m_Speed * routeRuntime[k].delay / 2f);
 			yield return Yielders.EndOfFrame;
 		}
 		m_RouteList.Clear();
@@ -980,7 +976,6 @@ public class Tile : MonoBehaviour
 		IsFlying = true;
 		yield return Yielders.Get(delay);
 		DisableMask();
-		float dt = 0.033f;
 		if (!GameManager.Instance.BoardInstance.IsPlaytest)
 		{
 			RemoveCheshireLabel();
@@ -1220,7 +1215,7 @@ public class Tile : MonoBehaviour
 
 	public bool IsMoveable()
 	{
-		return (m_Type == TileType.COLOR || m_Type == TileType.HORIZONAL || m_Type == TileType.VERTICAL || m_Type == TileType.WRAPPED || m_Type == TileType.BOMB || m_Type == TileType.BUTTERFLY || IsCreamCake() || m_Type == TileType.CANDYBAG || m_Type == TileType.NUTELLA || m_Type == TileType.CHESIRE || m_Type == TileType.CHOCOLATE_BALL || m_Type == TileType.FAIRY) ? true : false;
+		return m_Type == TileType.COLOR || m_Type == TileType.HORIZONAL || m_Type == TileType.VERTICAL || m_Type == TileType.WRAPPED || m_Type == TileType.BOMB || m_Type == TileType.BUTTERFLY || IsCreamCake() || m_Type == TileType.CANDYBAG || m_Type == TileType.NUTELLA || m_Type == TileType.CHESIRE || m_Type == TileType.CHOCOLATE_BALL || m_Type == TileType.FAIRY;
 	}
 
 	public bool IsJellySplash()
