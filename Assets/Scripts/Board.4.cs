@@ -294,18 +294,18 @@ public partial class Board : MonoBehaviour {
 				// The upper bounds stop one short so that x + 1 and y + 1 stay on the board.
 				if (x >= 0 && y >= 0 && x < m_Height - 1 && y < m_Width - 1) {
 					if (!m_CellMat[x, y].IsEmpty() && !m_CellMat[x, y].IsSelectedInFomation && m_CellMat[x, y].m_Tile.IsMatchable()) {
-						bool flag = true;
+						bool isSquare = true;
 						int color = m_CellMat[x, y].m_Tile.m_Color;
 						if (m_CellMat[x, y + 1].IsEmpty() || m_CellMat[x, y + 1].m_Tile.m_Color != color || m_CellMat[x, y + 1].IsSelectedInFomation || !m_CellMat[x, y + 1].m_Tile.IsMatchable()) {
-							flag = false;
+							isSquare = false;
 						}
 						if (m_CellMat[x + 1, y].IsEmpty() || m_CellMat[x + 1, y].m_Tile.m_Color != color || m_CellMat[x + 1, y].IsSelectedInFomation || !m_CellMat[x + 1, y].m_Tile.IsMatchable()) {
-							flag = false;
+							isSquare = false;
 						}
 						if (m_CellMat[x + 1, y + 1].IsEmpty() || m_CellMat[x + 1, y + 1].m_Tile.m_Color != color || m_CellMat[x + 1, y + 1].IsSelectedInFomation || !m_CellMat[x + 1, y + 1].m_Tile.IsMatchable()) {
-							flag = false;
+							isSquare = false;
 						}
-						if (flag && color != -1) {
+						if (isSquare && color != -1) {
 							BoardPosition bp00 = BoardPosition.GetBoardPosition(x, y); 
 							BoardPosition bp01 = BoardPosition.GetBoardPosition(x + 1, y); 
 							BoardPosition bp10 = BoardPosition.GetBoardPosition(x, y + 1);
@@ -486,27 +486,27 @@ public partial class Board : MonoBehaviour {
 	/// chosen and nothing matches.
 	/// </summary>
 	void ExplodeBomb(Tile tile) {
-		int[] color_kind = new int[6];
+		int[] colorCount = new int[6];
 		for (int i = 0; i < m_Height; ++i) {
 			for (int j = 0; j < m_Width; ++j) {
 				if (IsBoardPositionValidAndContainTile(i, j) && m_CellMat[i, j].m_Tile.IsColor()) {
-					color_kind[m_CellMat[i, j].m_Tile.m_Color]++; 
+					colorCount[m_CellMat[i, j].m_Tile.m_Color]++; 
 				} 
 			}
 		}
 		
-		int maxJ = color_kind[0];
-		int index = 0; 
+		int maxCount = colorCount[0];
+		int maxColor = 0; 
 		for (int i = 1; i < 6; ++i) {
-			if (maxJ < color_kind[i]) {
-				maxJ = color_kind[i]; 
-				index = i;
+			if (maxCount < colorCount[i]) {
+				maxCount = colorCount[i]; 
+				maxColor = i;
 			}
 		}
 		
 		for (int i = 0; i < m_Height; ++i) {
 			for (int j = 0; j < m_Width; ++j) {
-				if (IsBoardPositionValidAndContainTile(i, j) && m_CellMat[i, j].m_Tile.IsColor() && m_CellMat[i, j].m_Tile.m_Color == index) {
+				if (IsBoardPositionValidAndContainTile(i, j) && m_CellMat[i, j].m_Tile.IsColor() && m_CellMat[i, j].m_Tile.m_Color == maxColor) {
 					m_CellMat[i, j].m_Tile.StartExplode(); 
 				}
 			}
@@ -615,10 +615,6 @@ public partial class Board : MonoBehaviour {
 		int[] di = new int[]{0, -1, 0, 1};
 		int[] dj = new int[]{-1, 0, 1, 0};
 		
-		int saveScore = 0; 
-		Cell saveA = null; 
-		Cell saveB = null;
-		
 		// Trial formations mark their cells as selected, so all marks are cleared before the
 		// search starts.
 		for (int i = 0; i < m_Height; ++i) {
@@ -632,13 +628,10 @@ public partial class Board : MonoBehaviour {
 				if (m_CellMat[i, j].m_Tile && ! m_CellMat[i, j].IsBlock()) {
 					Cell a = m_CellMat[i, j];
 					for (int k = 0; k < 4; ++k) {
-						int score = 0;
 						BoardPosition bp = BoardPosition.GetBoardPosition(a.m_Pos.row + di[k], a.m_Pos.col + dj[k]);
 						if (IsBoardPositionValidAndContainTile(bp) && ! m_CellMat[bp.row, bp.col].IsBlock()) {
 							Cell b = m_CellMat[bp.row, bp.col];
-							Tile tA = a.m_Tile;
-							Tile tB = b.m_Tile;
-							if (IsCombo(tA, tB)) {
+							if (IsCombo(a.m_Tile, b.m_Tile)) {
 								return true;
 							}
 							bool rightMove = false;
