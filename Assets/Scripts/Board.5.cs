@@ -26,8 +26,7 @@ public partial class Board : MonoBehaviour
 				// Clears earlier border pieces so repeated refreshes don't stack duplicates.
 				// Destroy takes effect at the end of the frame, so childCount does not shrink
 				// inside this loop.
-				int num = t.childCount;
-				for (int k = num - 1; k >= 0; --k) 
+				for (int k = t.childCount - 1; k >= 0; --k) 
 				{
 					UnityEngine.Object.Destroy(t.GetChild(k).gameObject);    
 				}
@@ -276,11 +275,11 @@ public partial class Board : MonoBehaviour
 		m_DropRule = new DropRule();
 		m_DropRule.LoadLevelRule(level);
 		 
-        TextAsset text = (TextAsset)Resources.Load("level/" + level.ToString(), typeof(TextAsset));
+        TextAsset levelAsset = (TextAsset)Resources.Load("level/" + level.ToString(), typeof(TextAsset));
 		
-        if (text != null)
+        if (levelAsset != null)
         {
-            LevelInfo li = LevelInfo.LoadFromJson(text.text);
+            LevelInfo li = LevelInfo.LoadFromJson(levelAsset.text);
 
 			// The ice cream target equals the number of fish, and the cookie target counts both
 			// cookie cell types.
@@ -312,15 +311,15 @@ public partial class Board : MonoBehaviour
 		m_Move = 0;
 
 		// Maps level to a background set of 15 levels: 1–15 give 1, 16–30 give 2. Level 0 also
-		// gives 1 because integer division truncates toward zero. m_MiniMapSprite needs at least b
-		// entries.
-		int b = ((level - 1) / 15) + 1;
+		// gives 1 because integer division truncates toward zero. m_MiniMapSprite needs at least
+		// mapNumber entries.
+		int mapNumber = ((level - 1) / 15) + 1;
 		
-		m_Background.GetComponent<MyImageLoader>().m_Path = "map0" + b;		
+		m_Background.GetComponent<MyImageLoader>().m_Path = "map0" + mapNumber;		
 		m_Background.gameObject.SetActive(true);
 		
 		
-		m_MiniMap.GetComponent<MyImageLoader>().m_Path = m_MiniMapSprite[b-1];
+		m_MiniMap.GetComponent<MyImageLoader>().m_Path = m_MiniMapSprite[mapNumber-1];
 		m_MiniMap.GetComponent<MyImageLoader>().Refresh();
 		
 		
@@ -438,10 +437,10 @@ public partial class Board : MonoBehaviour
 		li.m_SaveZoneList.Clear();
 		for (int i = 0; i < m_SaveZoneList.Count; ++i)
 		{
-			SaveZoneInfo ci = new SaveZoneInfo();
-			ci.row = m_SaveZoneList[i].Position.row;
-			ci.col = m_SaveZoneList[i].Position.col;
-			li.m_SaveZoneList.Add(ci);
+			SaveZoneInfo szi = new SaveZoneInfo();
+			szi.row = m_SaveZoneList[i].Position.row;
+			szi.col = m_SaveZoneList[i].Position.col;
+			li.m_SaveZoneList.Add(szi);
 		}
 		
 		li.m_StartBoostList.Clear();
