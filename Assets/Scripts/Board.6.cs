@@ -1174,7 +1174,7 @@ public partial class Board : MonoBehaviour {
 
 
 
-                                        bool tx = false;
+                                        bool rightMove = false;
 
 
 
@@ -1196,7 +1196,7 @@ public partial class Board : MonoBehaviour {
 
                                             sum += fm.m_CellList.Count;
 
-                                            tx = true;
+                                            rightMove = true;
 
                                         }
 
@@ -1208,17 +1208,17 @@ public partial class Board : MonoBehaviour {
 
                                             sum += fm.m_CellList.Count;
 
-                                            tx = true;
+                                            rightMove = true;
 
                                         }
 
-                                        // The tx check keeps a swap that makes no formation from
+                                        // The rightMove check keeps a swap that makes no formation from
                                         // winning. Without it, sum 0 would beat the starting
                                         // maxCount of -1. The strict ">" keeps the first best swap
                                         // found, and because the scan starts at the bottom row,
                                         // ties go to the lowest row. Example: a 3-cell line at c
                                         // and a 4-cell line at b give sum 7.
-                                        if (sum > maxCount && tx) {
+                                        if (sum > maxCount && rightMove) {
 
                                             maxCount = sum;
 
@@ -1767,11 +1767,7 @@ public partial class Board : MonoBehaviour {
 
     int GetFormationScore(Fomation fm) {
 
-        int score = GameManager.Instance.MissionMgrInstance.GetFomationScore(fm);
-
-
-
-        return score;
+        return GameManager.Instance.MissionMgrInstance.GetFomationScore(fm);
 
 
 
