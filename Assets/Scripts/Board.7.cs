@@ -13,7 +13,7 @@ public partial class Board : MonoBehaviour
 	{
 		// Counts each cookie cell whose position appears in the formation's cell list; a position
 		// listed twice in the list is counted twice.
-		int r = 0;
+		int count = 0;
 		for (var i = 0; i < m_Height; i++)
 		{
 			for (var j = 0; j < m_Width; j++)
@@ -26,7 +26,7 @@ public partial class Board : MonoBehaviour
 						{
 							if (fm.m_CellList[k].col == j)
 							{
-								r++;
+								count++;
 							}
 						}
 					}
@@ -34,7 +34,7 @@ public partial class Board : MonoBehaviour
 			}
 		}
 
-		return r;
+		return count;
 	}
 
 	/// <summary>
@@ -371,8 +371,8 @@ public partial class Board : MonoBehaviour
 		var counts = new List<int>();
 		GameManager.Instance.MissionMgrInstance.GetCurrentDemand(ref demands, ref counts);
 
-		var maxi = 0;
-		var maxj = -1;
+		var maxRemain = 0;
+		var maxIndex = -1;
 		var remains = new List<int>();
 		for (var i = 0; i < demands.Count; i++)
 		{
@@ -386,23 +386,23 @@ public partial class Board : MonoBehaviour
 				remains.Add(0);
 			}
 
-			if (maxi < remains[remains.Count - 1])
+			if (maxRemain < remains[remains.Count - 1])
 			{
-				maxi = remains[remains.Count - 1];
-				maxj = i;
+				maxRemain = remains[remains.Count - 1];
+				maxIndex = i;
 			}
 		}
 
 		var current = 0;
 		// Random.Range(0, 5) gives 0-4, so a demanded tile is chosen 4 times in 5.
-		if (maxj >= 0 && Random.Range(0, 5) <= 3)
+		if (maxIndex >= 0 && Random.Range(0, 5) <= 3)
 		{
-			if (demands[maxj] <= 5) // normal
+			if (demands[maxIndex] <= 5) // normal
 			{
 				type = TileType.COLOR;
-				color = demands[maxj];
+				color = demands[maxIndex];
 			}
-			else if (demands[maxj] == 6) // chocolate
+			else if (demands[maxIndex] == 6) // chocolate
 			{
 				// For chocolate demand, 1 spawn in 10 is NUTELLA; otherwise a random colour is
 				// spawned, but code 6 is still recorded.
@@ -417,13 +417,13 @@ public partial class Board : MonoBehaviour
 					color = Random.Range(0, 6);
 				}
 			}
-			else if (demands[maxj] == 7) // cream cake
+			else if (demands[maxIndex] == 7) // cream cake
 			{
 				type = TileType.CREAMCAKE_3;
 				color = 0;
 			}
 
-			current = demands[maxj];
+			current = demands[maxIndex];
 		}
 		else
 		{
@@ -547,7 +547,7 @@ public partial class Board : MonoBehaviour
 	{
 		var count = new int[6] { 0, 0, 0, 0, 0, 0 };
 		var color = new int[6] { 0, 1, 2, 3, 4, 5 };
-		var r = new int[4];
+		var topColors = new int[4];
 		for (var i = 0; i < 6; i++)
 		{
 			count[i] = GetCountOfTile(i);
@@ -573,10 +573,10 @@ public partial class Board : MonoBehaviour
 
 		for (var i = 0; i < 4; i++)
 		{
-			r[i] = color[i];
+			topColors[i] = color[i];
 		}
 
-		return r;
+		return topColors;
 	}
 
 	public void SetCanShowEndGame(bool val)
@@ -615,13 +615,13 @@ public partial class Board : MonoBehaviour
 	/// </summary>
 	private bool IsThereAnyCellDown(int i, int j)
 	{
-		var r = false;
+		var found = false;
 
 		for (var k = i + 1; k < m_Height; k++)
 		{
 			if (!m_CellMat[k, j].IsInvalid())
 			{
-				r = true;
+				found = true;
 			}
 			for (var d = 0; d < m_WayList.Count; d++)
 			{
@@ -638,7 +638,7 @@ public partial class Board : MonoBehaviour
 			}
 		}
 
-		return r;
+		return found;
 	}
 
 	/// <summary>
