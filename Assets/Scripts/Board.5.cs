@@ -33,13 +33,13 @@ public partial class Board : MonoBehaviour
 
 				if (!m_CellMat[i, j].IsInvalid())
 				{
-					bool m_topleft = IsBoardPositionValid(i-1, j-1);
-					bool m_left = IsBoardPositionValid(i, j-1);
-					bool m_top = IsBoardPositionValid(i-1, j);
-					bool m_topright = IsBoardPositionValid(i-1, j+1);
-					bool m_right = IsBoardPositionValid(i, j+1);
+					bool topleft = IsBoardPositionValid(i-1, j-1);
+					bool left = IsBoardPositionValid(i, j-1);
+					bool top = IsBoardPositionValid(i-1, j);
+					bool topright = IsBoardPositionValid(i-1, j+1);
+					bool right = IsBoardPositionValid(i, j+1);
 
-					if (!m_top)
+					if (!top)
 					{
 						GameObject g = (GameObject)UnityEngine.Object.Instantiate(m_CellBorderPrefab, m_CellMat[i, j].transform.position, Quaternion.identity);
 						g.transform.parent = m_CellMat[i, j].transform.FindChild("Border");
@@ -49,20 +49,20 @@ public partial class Board : MonoBehaviour
 
 						// A valid diagonal takes precedence over a valid side neighbour: 1 for a
 						// diagonal, 2 for the side only, 0 when both are invalid.
-						if (m_topleft)
+						if (topleft)
 						{
 							topleftIndex = 1;
 						}
-						else if (m_left)
+						else if (left)
 						{
 							topleftIndex = 2;
 						}
 
-						if (m_topright)
+						if (topright)
 						{
 							toprightIndex = 1;
 						}
-						else if (m_right)
+						else if (right)
 						{
 							toprightIndex = 2;
 						}
@@ -73,12 +73,12 @@ public partial class Board : MonoBehaviour
 
 				if (!m_CellMat[i, j].IsInvalid())
 				{
-					bool m_bottomleft = IsBoardPositionValid(i+1, j-1);
-					bool m_bottom = IsBoardPositionValid(i+1, j);
-					bool m_left = IsBoardPositionValid(i, j-1);
-					bool m_topleft = IsBoardPositionValid(i-1, j-1);
-					bool m_top = IsBoardPositionValid(i-1, j);
-					if (!m_left)
+					bool bottomleft = IsBoardPositionValid(i+1, j-1);
+					bool bottom = IsBoardPositionValid(i+1, j);
+					bool left = IsBoardPositionValid(i, j-1);
+					bool topleft = IsBoardPositionValid(i-1, j-1);
+					bool top = IsBoardPositionValid(i-1, j);
+					if (!left)
 					{
 						GameObject g = (GameObject)UnityEngine.Object.Instantiate(m_CellBorderPrefab, m_CellMat[i, j].transform.position, Quaternion.identity);
 						g.transform.parent = m_CellMat[i, j].transform.FindChild("Border");
@@ -86,20 +86,20 @@ public partial class Board : MonoBehaviour
 						int leftbotIndex = 0;
 						int lefttopIndex = 0;
 
-						if (m_bottomleft)
+						if (bottomleft)
 						{
 							leftbotIndex = 1;
 						}
-						else if (m_bottom)
+						else if (bottom)
 						{
 							leftbotIndex = 2;
 						}
 						
-						if (m_topleft)
+						if (topleft)
 						{
 							lefttopIndex = 1;
 						}
-						else if (m_top)
+						else if (top)
 						{
 							lefttopIndex = 2;
 						}
@@ -112,12 +112,12 @@ public partial class Board : MonoBehaviour
 				}
 				if (!m_CellMat[i, j].IsInvalid())
 				{
-					bool m_topright = IsBoardPositionValid(i-1, j+1);
-					bool m_top = IsBoardPositionValid(i-1, j);
-					bool m_right = IsBoardPositionValid(i, j+1);
-					bool m_bottomright = IsBoardPositionValid(i+1, j+1);
-					bool m_bottom = IsBoardPositionValid(i+1, j);
-					if (!m_right)
+					bool topright = IsBoardPositionValid(i-1, j+1);
+					bool top = IsBoardPositionValid(i-1, j);
+					bool right = IsBoardPositionValid(i, j+1);
+					bool bottomright = IsBoardPositionValid(i+1, j+1);
+					bool bottom = IsBoardPositionValid(i+1, j);
+					if (!right)
 					{
 						GameObject g = (GameObject)UnityEngine.Object.Instantiate(m_CellBorderPrefab, m_CellMat[i, j].transform.position, Quaternion.identity);
 						g.transform.parent = m_CellMat[i, j].transform.FindChild("Border");
@@ -125,20 +125,20 @@ public partial class Board : MonoBehaviour
 						int righttopIndex = 0;
 						int rightbotIndex = 0;
 						
-						if (m_topright)
+						if (topright)
 						{
 							righttopIndex = 1;
 						}
-						else if (m_top)
+						else if (top)
 						{
 							righttopIndex = 2;
 						}
 						
-						if (m_bottomright)
+						if (bottomright)
 						{
 							rightbotIndex = 1;
 						}
-						else if (m_bottom)
+						else if (bottom)
 						{
 							rightbotIndex = 2;
 						}
@@ -151,13 +151,13 @@ public partial class Board : MonoBehaviour
 				}
 				if (!m_CellMat[i, j].IsInvalid())
 				{
-					bool m_bottomright = IsBoardPositionValid(i+1, j+1);
-					bool m_right = IsBoardPositionValid(i, j+1);
-					bool m_bottom = IsBoardPositionValid(i+1, j);
-					bool m_bottomleft = IsBoardPositionValid(i+1, j-1);
-					bool m_left = IsBoardPositionValid(i, j-1);
+					bool bottomright = IsBoardPositionValid(i+1, j+1);
+					bool right = IsBoardPositionValid(i, j+1);
+					bool bottom = IsBoardPositionValid(i+1, j);
+					bool bottomleft = IsBoardPositionValid(i+1, j-1);
+					bool left = IsBoardPositionValid(i, j-1);
 					
-					if (!m_bottom)
+					if (!bottom)
 					{
 						GameObject g = (GameObject)UnityEngine.Object.Instantiate(m_CellBorderPrefab, m_CellMat[i, j].transform.position, Quaternion.identity);
 						g.transform.parent = m_CellMat[i, j].transform.FindChild("Border");
@@ -165,20 +165,20 @@ public partial class Board : MonoBehaviour
 						int rightbotIndex = 0;
 						int leftbotIndex = 0;
 						
-						if (m_bottomright)
+						if (bottomright)
 						{
 							rightbotIndex = 1;
 						}
-						else if (m_right)
+						else if (right)
 						{
 							rightbotIndex = 2;
 						}
 						
-						if (m_bottomleft)
+						if (bottomleft)
 						{
 							leftbotIndex = 1;
 						}
-						else if (m_left)
+						else if (left)
 						{
 							leftbotIndex = 2;
 						}
