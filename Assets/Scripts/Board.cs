@@ -588,13 +588,13 @@ public partial class Board : MonoBehaviour {
 
         m_CellMat = new Cell[m_Height, m_Width];
 
-        // Despite their names, rMin and rMax track the column span and cMin and cMax the row span
+        // colMin and colMax track the column span and rowMin and rowMax the row span
         // of all cells that are not invalid. The minimums start at 9, so the span is exact only
         // while those indices stay at or below 9.
-        int rMax = 0;
-        int rMin = 9;
-        int cMin = 9;
-        int cMax = 0;
+        int colMax = 0;
+        int colMin = 9;
+        int rowMin = 9;
+        int rowMax = 0;
 
         for (int row = 0; row < m_Height; ++row)
         {
@@ -605,31 +605,31 @@ public partial class Board : MonoBehaviour {
                 CellType type = li.m_CellType[row * m_Width + col];
                 if (type != CellType.CELL_INVALID)
                 {
-                    if (rMax < col)
+                    if (colMax < col)
                     {
-                        rMax = col;
+                        colMax = col;
                     }
 
-                    if (rMin > col)
+                    if (colMin > col)
                     {
-                        rMin = col;
+                        colMin = col;
                     }
 
-                    if (cMin > row)
+                    if (rowMin > row)
                     {
-                        cMin = row;
+                        rowMin = row;
                     }
 
-                    if (cMax < row)
+                    if (rowMax < row)
                     {
-                        cMax = row;
+                        rowMax = row;
                     }
                 }
             }
         }
 
         if (!m_EditorMode)
-            m_BoardCenter = new Vector3(4.0f - (rMin + rMax) / 2.0f, (cMin + cMax) / 2.0f - 4.35f, 0);
+            m_BoardCenter = new Vector3(4.0f - (colMin + colMax) / 2.0f, (rowMin + rowMax) / 2.0f - 4.35f, 0);
         else
             m_BoardCenter = Vector3.zero;
 
@@ -656,20 +656,20 @@ public partial class Board : MonoBehaviour {
                     cell.GetComponent<Cell>().m_Tile = null;
 
                     int color   = li.m_TileColor[row * m_Width + col];
-                    TileType te = li.m_TileType[row * m_Width + col];
-                    if (te != TileType.NONE)
+                    TileType tileType = li.m_TileType[row * m_Width + col];
+                    if (tileType != TileType.NONE)
                     {
                         GameObject tile = SimplePool.Spawn("Tile", Vector3.zero, Quaternion.identity);
                         tile.transform.position = cell.transform.position + new Vector3(0, 0, -0.5f);
                         tile.GetComponent<Tile>().m_CellOwner = m_CellMat[row, col];
-                        tile.GetComponent<Tile>().SetTile(te, color);
+                        tile.GetComponent<Tile>().SetTile(tileType, color);
                         cell.GetComponent<Cell>().m_Tile = tile.GetComponent<Tile>();
                     }
 
-                    UpperTileType itype = li.m_UpperTileType[row * m_Width + col];
-                    if(itype != UpperTileType.NONE)
+                    UpperTileType upperType = li.m_UpperTileType[row * m_Width + col];
+                    if(upperType != UpperTileType.NONE)
                     {
-                        cell.GetComponent<Cell>().SetUpperTile(itype);
+                        cell.GetComponent<Cell>().SetUpperTile(upperType);
                     }
 
                     cell.gameObject.name = "Cell(" + row + "," + col +")";
