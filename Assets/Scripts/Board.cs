@@ -492,12 +492,12 @@ public partial class Board : MonoBehaviour {
 
                         m_CellMat[row, col].m_Tile.SetTile(TileType.COLOR, color);
 
-                        Fomation f = new Fomation();
-                        Fomation f1 = new Fomation();
-                        GetNoneSquareFormationFromCell(row, col, ref f);
-                        GetSquareFormationFromCell(row, col, ref f1);
+                        Fomation line = new Fomation();
+                        Fomation square = new Fomation();
+                        GetNoneSquareFormationFromCell(row, col, ref line);
+                        GetSquareFormationFromCell(row, col, ref square);
 
-                        if (!f1.m_Valid && !f.m_Valid)
+                        if (!square.m_Valid && !line.m_Valid)
                         {
                             break;
                         }
@@ -878,8 +878,6 @@ public partial class Board : MonoBehaviour {
             }
         }
         bool bRet = false;
-        Tile tA = a.m_Tile;
-        Tile tB = b.m_Tile;
 
         if (!IsCombo(a.m_Tile, b.m_Tile))
         {
