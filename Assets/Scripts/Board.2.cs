@@ -183,16 +183,16 @@ public partial class Board : MonoBehaviour
         else
             yield return Yielders.Get(0.3f);
 
-        // m_TileList and m_Flag are parallel lists: m_Flag[ii] marks whether m_TileList[ii] got a
-        // waypoint in the current round.
-        List<int> m_PadCount = new List<int>() { };
+        // tileList and routedThisRound are parallel lists: routedThisRound[ii] marks whether
+        // tileList[ii] got a waypoint in the current round.
+        List<int> padCount = new List<int>() { };
         List<GameObject> listBF = new List<GameObject>() { };
-        List<Tile> m_TileList = new List<Tile>() { };
-        List<bool> m_Flag = new List<bool>() { };
-        List<Tile> m_FairyFree = new List<Tile>() { };
+        List<Tile> tileList = new List<Tile>() { };
+        List<bool> routedThisRound = new List<bool>() { };
+        List<Tile> freedFairies = new List<Tile>() { };
 
         for(int i = 0; i < m_Width; i++)
-            m_PadCount.Add(0);
+            padCount.Add(0);
 
         RoutineWaiter rw = new RoutineWaiter();
         for(int i = 0; i < m_Height; i++)
@@ -243,8 +243,8 @@ public partial class Board : MonoBehaviour
 
             found = false;
 
-            for(int i = 0; i < m_Flag.Count; i++)
-                m_Flag[i] = false;
+            for(int i = 0; i < routedThisRound.Count; i++)
+                routedThisRound[i] = false;
 
             for(int i = 0; i < m_Height; i++)
             {
@@ -259,18 +259,18 @@ public partial class Board : MonoBehaviour
                             if(m_SaveZoneList[k].Position == m_CellMat[i, j].m_Pos)
                             {
                                 Tile tile = m_CellMat[i, j].m_Tile;
-                                m_FairyFree.Add(m_CellMat[i, j].m_Tile);
+                                freedFairies.Add(m_CellMat[i, j].m_Tile);
                                 m_CellMat[i, j].m_Tile.m_CellOwner = null;
                                 m_CellMat[i, j].m_Tile = null;
                                 tile.AddRoute(m_CellMat[i, j].transform.position + new Vector3(0, -0.15f, -0.5f), false);
  
                                 bool tileFound = false;
  
-                                for (int ii = 0; ii < m_TileList.Count; ii++)
+                                for (int ii = 0; ii < tileList.Count; ii++)
                                 {
-                                    if (m_TileList[ii] == tile)
+                                    if (tileList[ii] == tile)
                                     {
-                                        m_Flag[ii] = true;
+                                        routedThisRound[ii] = true;
                                         tileFound = true;
                                         break;
                                     }
@@ -278,8 +278,8 @@ public partial class Board : MonoBehaviour
 
                                 if (tileFound == false)
                                 {
-                                    m_TileList.Add(tile);
-                                    m_Flag.Add(true);
+                                    tileList.Add(tile);
+                                    routedThisRound.Add(true);
 
                                     // A tile first touched in a later round gets one copy of its
                                     // current position per earlier round, so its waypoints line up
@@ -316,11 +316,11 @@ public partial class Board : MonoBehaviour
 
                             bool tileFound = false;
 
-                            for (int ii = 0; ii < m_TileList.Count; ii++)
+                            for (int ii = 0; ii < tileList.Count; ii++)
                             {
-                                if (m_TileList[ii] == tile)
+                                if (tileList[ii] == tile)
                                 {
-                                    m_Flag[ii] = true;
+                                    routedThisRound[ii] = true;
                                     tileFound = true;
                                     break;
                                 }
@@ -328,8 +328,8 @@ public partial class Board : MonoBehaviour
 
                             if (tileFound == false)
                             {
-                                m_TileList.Add(tile);
-                                m_Flag.Add(true);
+                                tileList.Add(tile);
+                                routedThisRound.Add(true);
 
                                 for (int ii = 0; ii < round; ii++)
                                     tile.AddRoute(tile.transform.position, false);
@@ -361,11 +361,11 @@ public partial class Board : MonoBehaviour
 
                             bool tileFound = false;
 
-                            for (int ii = 0; ii < m_TileList.Count; ii++)
+                            for (int ii = 0; ii < tileList.Count; ii++)
                             {
-                                if (m_TileList[ii] == tile)
+                                if (tileList[ii] == tile)
                                 {
-                                    m_Flag[ii] = true;
+                                    routedThisRound[ii] = true;
                                     tileFound = true;
                                     break;
                                 }
@@ -373,8 +373,8 @@ public partial class Board : MonoBehaviour
 
                             if (tileFound == false)
                             {
-                                m_TileList.Add(tile);
-                                m_Flag.Add(true);
+                                tileList.Add(tile);
+                                routedThisRound.Add(true);
 
                                 for (int ii = 0; ii < round; ii++)
                                     tile.AddRoute(tile.transform.position, false);
@@ -417,11 +417,11 @@ public partial class Board : MonoBehaviour
 
                             bool tileFound = false;
 
-                            for(int ii = 0; ii < m_TileList.Count; ii++)
+                            for(int ii = 0; ii < tileList.Count; ii++)
                             {
-                                if(m_TileList[ii] == tile)
+                                if(tileList[ii] == tile)
                                 {
-                                    m_Flag[ii] = true;
+                                    routedThisRound[ii] = true;
                                     tileFound = true;
                                     break;
                                 }
@@ -429,8 +429,8 @@ public partial class Board : MonoBehaviour
 
                             if(tileFound == false)
                             {
-                                m_TileList.Add(tile);
-                                m_Flag.Add(true);
+                                tileList.Add(tile);
+                                routedThisRound.Add(true);
 
                                 for(int ii = 0; ii < round; ii++)
                                     tile.AddRoute(tile.transform.position, false);
@@ -451,11 +451,11 @@ public partial class Board : MonoBehaviour
 
                             bool tileFound = false;
 
-                            for(int ii = 0; ii < m_TileList.Count; ii++)
+                            for(int ii = 0; ii < tileList.Count; ii++)
                             {
-                                if(m_TileList[ii] == tile)
+                                if(tileList[ii] == tile)
                                 {
-                                    m_Flag[ii] = true;
+                                    routedThisRound[ii] = true;
                                     tileFound = true;
                                     break;
                                 }
@@ -463,8 +463,8 @@ public partial class Board : MonoBehaviour
 
                             if(tileFound == false)
                             {
-                                m_TileList.Add(tile);
-                                m_Flag.Add(true);
+                                tileList.Add(tile);
+                                routedThisRound.Add(true);
 
                                 for(int ii = 0; ii < round; ii++)
                                     tile.AddRoute(tile.transform.position, false);
@@ -500,20 +500,20 @@ public partial class Board : MonoBehaviour
                     }
 
                     GameObject tile = SimplePool.Spawn("Tile", Vector3.zero, Quaternion.identity);
-                    // A new tile starts (m_PadCount[j] + 1) cell heights above its spawner, which
+                    // A new tile starts (padCount[j] + 1) cell heights above its spawner, which
                     // is one cell above when the count is 0.
-                    tile.transform.position = m_CellMat[i, j].transform.position + new Vector3(0, 0, -0.5f) + new Vector3(0, m_CellSize * (m_PadCount[j] + 1), 0);
+                    tile.transform.position = m_CellMat[i, j].transform.position + new Vector3(0, 0, -0.5f) + new Vector3(0, m_CellSize * (padCount[j] + 1), 0);
                     tile.GetComponent<Tile>().m_CellOwner = m_CellMat[i, j];
                     tile.GetComponent<Tile>().SetTile(type, color);
                     m_CellMat[i, j].GetComponent<Cell>().m_Tile = tile.GetComponent<Tile>();
 
                     bool tileFound = false;
 
-                    for (int ii = 0; ii < m_TileList.Count; ii++)
+                    for (int ii = 0; ii < tileList.Count; ii++)
                     {
-                        if (m_TileList[ii] == tile)
+                        if (tileList[ii] == tile)
                         {
-                            m_Flag[ii] = true;
+                            routedThisRound[ii] = true;
                             tileFound = true;
                             break;
                         }
@@ -521,8 +521,8 @@ public partial class Board : MonoBehaviour
 
                     if (tileFound == false)
                     {
-                        m_TileList.Add(tile.GetComponent<Tile>());
-                        m_Flag.Add(true);
+                        tileList.Add(tile.GetComponent<Tile>());
+                        routedThisRound.Add(true);
 
                         for (int ii = 0; ii < round; ii++)
                             tile.GetComponent<Tile>().AddRoute(tile.transform.position, false);
@@ -545,11 +545,11 @@ public partial class Board : MonoBehaviour
 
             // Tiles already tracked but idle this round repeat their last waypoint, which keeps
             // every route in step with the round count.
-            for(int i = 0; i < m_Flag.Count; i++)
+            for(int i = 0; i < routedThisRound.Count; i++)
             {
-                if(m_Flag[i] == false)
+                if(routedThisRound[i] == false)
                 {
-                    m_TileList[i].AddRoute(m_TileList[i].GetLastRoute(), false);
+                    tileList[i].AddRoute(tileList[i].GetLastRoute(), false);
                 }
             }
 
@@ -559,12 +559,12 @@ public partial class Board : MonoBehaviour
 
         // Outside playtest, each tile starts 0.01 s after the previous one. For example, the tenth
         // tile starts after 0.1 s.
-        for(int i = 0; i < m_TileList.Count; i++)
+        for(int i = 0; i < tileList.Count; i++)
         {
             if (IsPlaytest)
-                m_TileList[i].StartMoveToOwner(delay, rw1.OnTaskComplete);
+                tileList[i].StartMoveToOwner(delay, rw1.OnTaskComplete);
             else
-                m_TileList[i].StartMoveToOwner(delay += step, rw1.OnTaskComplete);
+                tileList[i].StartMoveToOwner(delay += step, rw1.OnTaskComplete);
             rw1.AddTask();
         }
 
