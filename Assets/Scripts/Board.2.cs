@@ -632,8 +632,8 @@ public partial class Board : MonoBehaviour
 
     IEnumerator ConvayorMove()
     {
-        List<Cell> lc = new List<Cell>();
-        List<Tile> l = new List<Tile>();
+        List<Cell> sourceCells = new List<Cell>();
+        List<Tile> movedTiles = new List<Tile>();
 
         // dx is the row offset and dy the column offset. Index 0 means no move, 1 is col-1, 2 is
         // row-1, 3 is col+1 and 4 is row+1. For example, m_Next = 3 at (r, c) sends the tile to
@@ -641,7 +641,7 @@ public partial class Board : MonoBehaviour
         int[] dx = new int[] { 0, 0, -1, 0, 1 };
         int[] dy = new int[] { 0, -1, 0, 1, 0 };
 
-        List<CellType> ct = new List<CellType>() { };
+        List<CellType> newTypes = new List<CellType>() { };
 
         bool move = false;
 
@@ -660,9 +660,9 @@ public partial class Board : MonoBehaviour
                 tile.m_CellOwner = m_CellMat[r + dx[next], c + dy[next]];
                 tile.AddRoute(m_CellMat[r + dx[next], c + dy[next]].transform.position + new Vector3(0, 0, -0.5f), false);
                 tile.StartMoveToOwner(0f, null);
-                l.Add(tile);
+                movedTiles.Add(tile);
 
-                lc.Add(m_CellMat[r, c]);
+                sourceCells.Add(m_CellMat[r, c]);
 
                 move = true;
             }
@@ -670,17 +670,15 @@ public partial class Board : MonoBehaviour
             // Each belt cell also takes the cell type of its m_Prev neighbour. The types are
             // collected first and applied in the next loop, so every cell gets its predecessor's
             // original type.
-            ct.Add(m_CellMat[r + dx[prev], c + dy[prev]].cellType);
+            newTypes.Add(m_CellMat[r + dx[prev], c + dy[prev]].cellType);
         }
 
         for(int i = 0; i < m_ConvayorList.Count; i++)
         {
             int r = m_ConvayorList[i].Position.row;
             int c = m_ConvayorList[i].Position.col;
-            int prev = m_ConvayorList[i].m_Prev;
-            int next = m_ConvayorList[i].m_Next;
 
-            m_CellMat[r, c].SetCell(ct[i]);
+            m_CellMat[r, c].SetCell(newTypes[i]);
         }
 
         if(move)
@@ -690,11 +688,11 @@ public partial class Board : MonoBehaviour
 
             // All belt sources are cleared before any destination is set. A cell that is both
             // source and destination therefore ends up holding its incoming tile.
-            for(int i = 0; i < lc.Count; i++)
-                lc[i].m_Tile = null;
+            for(int i = 0; i < sourceCells.Count; i++)
+                sourceCells[i].m_Tile = null;
 
-            for(int i = 0; i < l.Count; i++)
-                l[i].m_CellOwner.m_Tile = l[i];
+            for(int i = 0; i < movedTiles.Count; i++)
+                movedTiles[i].m_CellOwner.m_Tile = movedTiles[i];
 
             yield return StartCoroutine(MatchEndFill());
         }
