@@ -273,22 +273,22 @@ public partial class Board : MonoBehaviour {
 		
 		GameObject.Instantiate(ring, p, Quaternion.Euler(0, 0, 0));
 		
-		GameObject old = SimplePool.Spawn("SingleExplosion", Vector3.zero, Quaternion.identity);
+		GameObject explosion = SimplePool.Spawn("SingleExplosion", Vector3.zero, Quaternion.identity);
 		p = tileB.transform.position;
 		p.z = -0.2f;
-		old.transform.position = p;
-		old.GetComponent<Explosion>().PlayLongExplosion(tileB.m_Color);
-		Despawn(old, 1.0f);
+		explosion.transform.position = p;
+		explosion.GetComponent<Explosion>().PlayLongExplosion(tileB.m_Color);
+		Despawn(explosion, 1.0f);
 		
-		old = SimplePool.Spawn("SingleExplosion", Vector3.zero, Quaternion.identity);
+		explosion = SimplePool.Spawn("SingleExplosion", Vector3.zero, Quaternion.identity);
 		p = tileB.transform.position;
 		p.z = -0.2f;
-		old.transform.position = p;
+		explosion.transform.position = p;
 		// The second long explosion is turned 90 degrees, so the two together draw the row and
 		// column cross.
-		old.transform.localRotation = Quaternion.Euler(0, 0, 90);
-		old.GetComponent<Explosion>().PlayLongExplosion(tileB.m_Color);
-		Despawn(old, 1.0f);
+		explosion.transform.localRotation = Quaternion.Euler(0, 0, 90);
+		explosion.GetComponent<Explosion>().PlayLongExplosion(tileB.m_Color);
+		Despawn(explosion, 1.0f);
 
 		yield return Yielders.EndOfFrame;
 	}
@@ -772,12 +772,12 @@ public partial class Board : MonoBehaviour {
 
 		yield return Yielders.Get(0.2f);
 
-		GameObject old = SimplePool.Spawn("SingleExplosion", Vector3.zero, Quaternion.identity);
+		GameObject explosion = SimplePool.Spawn("SingleExplosion", Vector3.zero, Quaternion.identity);
 		v.z = -0.2f;
-		old.transform.position = v;
-		old.transform.localRotation = Quaternion.Euler(0, 0, 90);
-		old.GetComponent<Explosion>().PlayBigExplosion();
-		Despawn(old, 1.0f);
+		explosion.transform.position = v;
+		explosion.transform.localRotation = Quaternion.Euler(0, 0, 90);
+		explosion.GetComponent<Explosion>().PlayBigExplosion();
+		Despawn(explosion, 1.0f);
 
 		yield return Yielders.EndOfFrame;
 	}
