@@ -51,15 +51,15 @@ public class EventWaiter : MonoBehaviour
 		while (idx < m_EventList.Count)
 		{
 			bool remove = false;
-			EventCounter emp = m_EventList[idx];
-			if (emp.m_Type == EventCounterType.FRAME)
+			EventCounter counter = m_EventList[idx];
+			if (counter.m_Type == EventCounterType.FRAME)
 			{
-				emp.frameLeft--;
+				counter.frameLeft--;
 				// A frame counter fires only at exactly zero, so one created with zero or fewer
 				// frames would never fire.
-				if (emp.frameLeft == 0)
+				if (counter.frameLeft == 0)
 				{
-					EventManager.TriggerEvent(emp.eventName);
+					EventManager.TriggerEvent(counter.eventName);
 					// The index is not advanced after a removal, so the next item moves into the
 					// same slot and is still checked.
 					m_EventList.RemoveAt(idx);
@@ -68,10 +68,10 @@ public class EventWaiter : MonoBehaviour
 			}
 			else
 			{
-				emp.timeLeft -= Time.deltaTime;
-				if (emp.timeLeft <= 0)
+				counter.timeLeft -= Time.deltaTime;
+				if (counter.timeLeft <= 0)
 				{
-					EventManager.TriggerEvent(emp.eventName);
+					EventManager.TriggerEvent(counter.eventName);
 					m_EventList.RemoveAt(idx);
 					remove = true;
 				}
@@ -88,20 +88,20 @@ public class EventWaiter : MonoBehaviour
 	/// </summary>
 	public void TriggerEventNextFrame(string eventName)
 	{
-		EventCounter emp = new EventCounter();
-		emp.m_Type = EventCounterType.FRAME;
-		emp.frameLeft = 1;
-		emp.eventName = eventName;
-		m_ToAddEventList.Add(emp);
+		EventCounter counter = new EventCounter();
+		counter.m_Type = EventCounterType.FRAME;
+		counter.frameLeft = 1;
+		counter.eventName = eventName;
+		m_ToAddEventList.Add(counter);
 	}
 
 	public void TriggerEventAfterSeconds(string eventName, float time)
 	{
-		EventCounter emp = new EventCounter();
-		emp.m_Type = EventCounterType.TIME;
+		EventCounter counter = new EventCounter();
+		counter.m_Type = EventCounterType.TIME;
 		// Zero or a negative time fires in the next Update.
-		emp.timeLeft = time;
-		emp.eventName = eventName;
-		m_ToAddEventList.Add(emp);
+		counter.timeLeft = time;
+		counter.eventName = eventName;
+		m_ToAddEventList.Add(counter);
 	}
 }
