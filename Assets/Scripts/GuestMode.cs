@@ -74,8 +74,8 @@ public class GuestMode : MonoBehaviour {
 			m_TotalTarget += m_OrderQuantity [i];
 		}
 		// Fills min(order count, 3) slots.
-		int x = orderType.Count < m_Orders.Length ? orderType.Count : m_Orders.Length;
-		for (int i = 0; i < x ; ++i)
+		int shownCount = orderType.Count < m_Orders.Length ? orderType.Count : m_Orders.Length;
+		for (int i = 0; i < shownCount ; ++i)
 		{
 			if (m_OrderType.Count > 0)
 			{
@@ -99,9 +99,9 @@ public class GuestMode : MonoBehaviour {
 			yield return Yielders.Get(0.5f);
 		}
 		// Disabled slots are skipped by IsCompletedBothLogicAndAnimation.
-		if (x < 3)
+		if (shownCount < 3)
 		{
-			for (int i = x; i < 3;++i)
+			for (int i = shownCount; i < 3;++i)
 			{
 				m_Orders[i].gameObject.SetActive (false);
 				m_Orders[i].Disabled = true;
