@@ -140,8 +140,7 @@ public class LevelInfo
         // LitJson fills fields by name, so a key missing from the text leaves the field
         // initializer in place, for example an old file without m_StartBoostList still gets an
         // empty list.
-        LevelInfo levelinfo = JsonMapper.ToObject<LevelInfo>(text);
-        return levelinfo;
+        return JsonMapper.ToObject<LevelInfo>(text);
     }
     public static LevelInfo Load(string path)
     {
@@ -155,8 +154,7 @@ public class LevelInfo
         TextAsset ta = (TextAsset)Resources.Load("level/" + level, typeof(TextAsset));
         if (ta != null)
         {
-            LevelInfo levelinfo = LoadFromJson(ta.text);
-            return levelinfo;
+            return LoadFromJson(ta.text);
         }
         // A level with no bundled asset returns null, and callers must check for it before use.
         return null;
