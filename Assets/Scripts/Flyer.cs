@@ -22,10 +22,10 @@ public class Flyer : MonoBehaviour {
         v3 += new Vector3(Random.Range(-length / 5, length / 5), Random.Range(-length / 8, length / 8), 0);
         // Start and end are doubled because the spline treats its first and last points as control
         // points only; doubling makes the path pass through them.
-        Vector3[] next = new Vector3[] { start, start, v1, v2, v3, end, end };
+        Vector3[] path = new Vector3[] { start, start, v1, v2, v3, end, end };
         LeanTween.rotateAroundLocal(gameObject, Vector3.forward, 360, 1.0f).setLoopClamp();
         LeanTween.scale(gameObject, new Vector3(0.9f, 0.9f, 0.9f), 0.2f);
-        LeanTween.moveSpline(gameObject, next, 1.0f).setEase(LeanTweenType.easeInQuad);
+        LeanTween.moveSpline(gameObject, path, 1.0f).setEase(LeanTweenType.easeInQuad);
         // Waits out the one-second tween, then one more frame.
         yield return Yielders.Get(1.0f);
         yield return Yielders.EndOfFrame;
@@ -41,10 +41,10 @@ public class Flyer : MonoBehaviour {
         // for length 8, v1 is 2 units along and 2 to 3 aside.
         Vector3 v1 = start + up + right * Random.Range(1.0f, 1.5f);
         Vector3 v2 = (v1 + end) / 2;
-        Vector3[] next = new Vector3[] { start, start, v1, v2, end, end };
+        Vector3[] path = new Vector3[] { start, start, v1, v2, end, end };
         LeanTween.rotateAroundLocal(gameObject, Vector3.forward, 360, 1.0f);
         LeanTween.scale(gameObject, new Vector3(0.9f, 0.9f, 0.9f), 0.2f);
-        LeanTween.moveSpline(gameObject, next, 1.0f).setEase(LeanTweenType.easeInQuad);
+        LeanTween.moveSpline(gameObject, path, 1.0f).setEase(LeanTweenType.easeInQuad);
         yield return Yielders.Get(1.0f);
         yield return Yielders.EndOfFrame;
     }
@@ -58,10 +58,10 @@ public class Flyer : MonoBehaviour {
         Vector3 right = Quaternion.AngleAxis(270, Vector3.forward) * up;
         Vector3 v1 = start + up + right * Random.Range(1.0f, 1.5f);
         Vector3 v2 = (v1 + end) / 2;
-        Vector3[] next = new Vector3[] { start, start, v1, v2, end, end };
+        Vector3[] path = new Vector3[] { start, start, v1, v2, end, end };
         LeanTween.rotateAroundLocal(gameObject, Vector3.forward, 360, time);
         LeanTween.scale(gameObject, new Vector3(0.9f, 0.9f, 0.9f), 0.2f);
-        LeanTween.moveSpline(gameObject, next, time).setEase(LeanTweenType.easeInQuad);
+        LeanTween.moveSpline(gameObject, path, time).setEase(LeanTweenType.easeInQuad);
         yield return Yielders.Get(time);
         yield return Yielders.EndOfFrame;
     }
