@@ -51,7 +51,7 @@ public class BossMode : MonoBehaviour {
 		m_GreenLeftText			  = uiTransform.Find ("Boss/GreenLeft").GetComponent<Text> ();
 		m_RedLeftText			  = uiTransform.Find ("Boss/RedLeft").GetComponent<Text> ();
 		m_BossModeUI.SetActive (true);
-		m_TextOrderLeft		= uiTransform.transform.Find("OrderBar/StyleText").GetComponent<StyleText>();
+		m_TextOrderLeft		= uiTransform.Find("OrderBar/StyleText").GetComponent<StyleText>();
 	}
 
 	void Update () 

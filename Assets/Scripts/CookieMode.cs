@@ -42,12 +42,12 @@ public class CookieMode : MonoBehaviour {
 	void Setup ()
 	{
 		Transform uiTransform  = GameManager.Instance.UIIngameInstance.transform;
-		m_CookieDish 		   = uiTransform.transform.Find ("CookieDish").gameObject;
+		m_CookieDish 		   = uiTransform.Find ("CookieDish").gameObject;
 		m_TargetDish		   = uiTransform.Find ("CookieDish/Cookie/Image");
 		m_CrackedText		   = uiTransform.Find("CookieDish/Cookie/Quantity").GetComponent<Text>();
-		m_CookieDish.gameObject.SetActive (true);
+		m_CookieDish.SetActive (true);
 		m_CookieOrder = uiTransform.Find("CookieDish/Cookie").GetComponent<Order>();
-		uiTransform.transform.Find("OrderBar").gameObject.SetActive (false);
+		uiTransform.Find("OrderBar").gameObject.SetActive (false);
 	}
 
 	/// <summary>
@@ -172,7 +172,7 @@ public class CookieMode : MonoBehaviour {
 
 	public void PlayWinAnimation()
 	{
-		m_Alice.gameObject.SetActive(true);
+		m_Alice.SetActive(true);
 	}
 
 	public float GetProgress ()

@@ -31,7 +31,7 @@ public class FishMode : MonoBehaviour {
 	void Setup ()
 	{
 		Transform uiTransform  = GameManager.Instance.UIIngameInstance.transform;
-		m_TextOrderLeft		= uiTransform.transform.Find("OrderBar/StyleText").GetComponent<StyleText>();
+		m_TextOrderLeft		= uiTransform.Find("OrderBar/StyleText").GetComponent<StyleText>();
 	}
 
 
@@ -148,7 +148,7 @@ public class FishMode : MonoBehaviour {
 
 	public void PlayWinAnimation()
 	{
-		m_Alice.gameObject.SetActive(true);
+		m_Alice.SetActive(true);
 	}
 
 	public float GetProgress()

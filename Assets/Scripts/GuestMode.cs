@@ -45,8 +45,8 @@ public class GuestMode : MonoBehaviour {
 			m_OrdersTaget[i-1]			= m_Orders [i - 1].transform.Find ("Foo/Image");
 			m_GuestList[i-1]			= transform.Find ("Guest" + i).GetComponent<Guest> ();
 		}
-		m_Dishes			   = uiTransform.transform.Find ("Orders").gameObject;
-		m_TextOrderLeft		= uiTransform.transform.Find("OrderBar/StyleText").GetComponent<StyleText>();
+		m_Dishes			   = uiTransform.Find ("Orders").gameObject;
+		m_TextOrderLeft		= uiTransform.Find("OrderBar/StyleText").GetComponent<StyleText>();
 	}
 
 	void Update () 
@@ -302,7 +302,7 @@ public class GuestMode : MonoBehaviour {
 
 	public void PlayWinAnimation()
 	{
-		m_Alice.gameObject.SetActive(true);
+		m_Alice.SetActive(true);
 	}
 
 	private IEnumerator WakeUpGuests ()
