@@ -213,17 +213,17 @@ public class BossMode : MonoBehaviour {
 			m_FairyList.Add (go.GetComponent<Fairy> ());
 			if (fbFriend.Count > 0)
 			{
-				int random = Random.Range (0, fbFriend.Count);
-				go.GetComponent<Fairy> ().SetFacebookFriend (ProfileManager.Instance.GetFriendByIndex(fbFriend[random]).id);
-				fbFriend.RemoveAt (random);
+				int randomFriend = Random.Range (0, fbFriend.Count);
+				go.GetComponent<Fairy> ().SetFacebookFriend (ProfileManager.Instance.GetFriendByIndex(fbFriend[randomFriend]).id);
+				fbFriend.RemoveAt (randomFriend);
 			}
 			else
 			{
 				if (virtualList.Count == 0)
 				{
-					for (int i1 = 1; i1 <= 6; ++i1)
+					for (int j = 1; j <= 6; ++j)
 					{
-						virtualList.Add (i1);
+						virtualList.Add (j);
 					}
 				}
 				int randomVirtual = Random.Range (0, virtualList.Count);
