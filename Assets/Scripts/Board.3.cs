@@ -785,14 +785,14 @@ public partial class Board : MonoBehaviour {
 	//--------------------------------------------------------------
 	Row GetRowStartFrom(int _i,int _j)
 	{
-		// Writes into the field r. On an empty cell the count is 0, while row and col are still
+		// Writes into the field m_Row. On an empty cell the count is 0, while row and col are still
 		// set.
-		r.row = _i;
-		r.col = _j;
+		m_Row.row = _i;
+		m_Row.col = _j;
 		if (m_CellMat[_i, _j].m_Tile == null)
 		{
-			r.count = 0;
-			return r;
+			m_Row.count = 0;
+			return m_Row;
 		}
 
 		int color = m_CellMat[_i,_j].m_Tile.m_Color;
@@ -810,9 +810,9 @@ public partial class Board : MonoBehaviour {
 				break;
 			}
 		}
-		r.count = count;
+		m_Row.count = count;
 
-		return r;
+		return m_Row;
 
 	}
 
@@ -823,15 +823,15 @@ public partial class Board : MonoBehaviour {
 		// earlier call.
 		if (m_CellMat[_i, _j].m_Tile == null || !m_CellMat[_i,_j].m_Tile.IsMatchable())
 		{
-			r.count = 0;
-			return r;
+			m_Row.count = 0;
+			return m_Row;
 		}
 
 		int color = m_CellMat[_i,_j].m_Tile.m_Color;
 		int count = 1;
 		
-		r.row = _i;
-		r.col = _j;
+		m_Row.row = _i;
+		m_Row.col = _j;
 		
 		for (int m = _j + 1; m < m_Width; m++)
 		{
@@ -870,17 +870,17 @@ public partial class Board : MonoBehaviour {
 				if (!needNotSelected)
 				{
 					count++;
-					// r.col moves to the leftmost cell of the run, so the run is r.col to
-					// r.col+count-1. Example: start at col 3 with the same color on cols 1 to 5
+					// m_Row.col moves to the leftmost cell of the run, so the run is m_Row.col to
+					// m_Row.col+count-1. Example: start at col 3 with the same color on cols 1 to 5
 					// gives col 1 and count 5.
-					r.col = m;
+					m_Row.col = m;
 				}
 				else
 				{
 					if (!m_CellMat[_i,m].IsSelectedInFomation)
 					{
 						count++;
-						r.col = m;
+						m_Row.col = m;
 					}
 					else
 					{
@@ -895,20 +895,20 @@ public partial class Board : MonoBehaviour {
 			}
 		}
 
-		r.count = count;
+		m_Row.count = count;
 		
-		return r;
+		return m_Row;
 	}
 
 	//--------------------------------------------------------------
 	Column GetColumnStartFrom(int _i,int _j)
 	{
-		c.row = _i;
-		c.col = _j;
+		m_Column.row = _i;
+		m_Column.col = _j;
 		if (m_CellMat[_i, _j].m_Tile == null)
 		{
-			c.count = 0;
-			return c;
+			m_Column.count = 0;
+			return m_Column;
 		}
 		
 		int color = m_CellMat[_i,_j].m_Tile.m_Color;
@@ -926,8 +926,8 @@ public partial class Board : MonoBehaviour {
 			}
 		}
 
-		c.count = count;
-		return c;
+		m_Column.count = count;
+		return m_Column;
 	} 
 
 	//--------------------------------------------------------------
@@ -935,15 +935,15 @@ public partial class Board : MonoBehaviour {
 	{
 		if (m_CellMat[_i, _j].m_Tile == null || !m_CellMat[_i,_j].m_Tile.IsMatchable())
 		{
-			c.count = 0;
-			return c;
+			m_Column.count = 0;
+			return m_Column;
 		}
 
 		int color = m_CellMat[_i,_j].m_Tile.m_Color;
 		int count = 1;
 		
-		c.row = _i;
-		c.col = _j;
+		m_Column.row = _i;
+		m_Column.col = _j;
 		
 		for (int m = _i + 1; m < m_Height; m++)
 		{
@@ -980,15 +980,15 @@ public partial class Board : MonoBehaviour {
 				if (!needNotSelected)
 				{
 					count++;
-					// c.row moves to the topmost cell, so the run is c.row to c.row+count-1.
-					c.row = m;
+					// m_Column.row moves to the topmost cell, so the run is m_Column.row to m_Column.row+count-1.
+					m_Column.row = m;
 				}
 				else
 				{
 					if (!m_CellMat[m,_j].IsSelectedInFomation)
 					{
 						count++;
-						c.row = m;
+						m_Column.row = m;
 					}
 					else
 					{
@@ -1003,9 +1003,9 @@ public partial class Board : MonoBehaviour {
 			}
 		}
 
-		c.count = count;
+		m_Column.count = count;
 		
-		return c;
+		return m_Column;
 	} 
 
 	//--------------------------------------------------------------

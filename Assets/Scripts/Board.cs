@@ -24,8 +24,8 @@ public partial class Board : MonoBehaviour {
 	private Cell m_SelectedCell;
     private bool m_IsRefilling;
 
-    static Row r = new Row();
-    static Column c = new Column();
+    static Row m_Row = new Row();
+    static Column m_Column = new Column();
 
     // moving
     private Cell m_MoveCellA = null;
