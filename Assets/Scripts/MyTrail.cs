@@ -40,7 +40,6 @@ public class MyTrail : MonoBehaviour
 		m_Type = type;
         m_TargetTile = targetTile;
 		m_OnReachTarget = onReachTarget;
-		Vector3 myPos = this.transform.position;
 		m_TargetPos = m_TargetTile.transform.position;
 		m_TargetPos.z = -6;
 		Vector3 p0 = gameObject.transform.position;
