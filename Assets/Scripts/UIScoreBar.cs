@@ -27,13 +27,13 @@ public class UIScoreBar : MonoBehaviour {
     {
         float zRot = m_StarRot[0];
 
-        int currentScore = -1;
+        int currentStar = -1;
         for (int i = 0; i < 3; i++)
         {
             if (score >= m_StarScore[i])
             {
                 zRot = m_StarRot[i + 1];
-                currentScore = i;
+                currentStar = i;
                 // Stars are only switched on here, so a later lower score never hides a star that
                 // is already lit.
                 if (i > m_CurrentStart)
@@ -45,20 +45,20 @@ public class UIScoreBar : MonoBehaviour {
         }
 
         // At or past the third threshold, the needle stays at the last angle.
-        if (currentScore < 2)
+        if (currentStar < 2)
         {
-            if (currentScore < 0)
+            if (currentStar < 0)
             {
                 // Below the first threshold the angle moves linearly from the start to star 1's.
-                float dScore = (float)score;
+                float dScore = score;
                 zRot += dScore / m_StarScore[0] * (m_StarRot[1] - m_StarRot[0]);
             }
             else
             {
                 // Between thresholds the angle moves linearly. For thresholds 100 and 300 with
                 // angles 10 and 50, a score of 200 gives 10 + 100/200*40 = 30.
-                float dScore = (float)score-(float)m_StarScore[currentScore];
-                zRot += dScore / (m_StarScore[(currentScore + 1)] - m_StarScore[currentScore]) * (m_StarRot[(currentScore + 2)] - m_StarRot[currentScore+1]);
+                float dScore = (float)score-(float)m_StarScore[currentStar];
+                zRot += dScore / (m_StarScore[(currentStar + 1)] - m_StarScore[currentStar]) * (m_StarRot[(currentStar + 2)] - m_StarRot[currentStar+1]);
             }
         }
         
