@@ -15,7 +15,7 @@ public class UIPanelAchievement : MonoBehaviour
 
 	public RectTransform m_Root;
 
-    List<GameObject> m_RequestList = new List<GameObject>();
+    List<GameObject> m_CardList = new List<GameObject>();
 
     // Use this for initialization
     void Start ()
@@ -57,7 +57,7 @@ public class UIPanelAchievement : MonoBehaviour
                 go.GetComponent<UIAchievement>().SetQuest(questManager.m_QuestList[i]);
                 m_Root.sizeDelta = new Vector2(m_Root.sizeDelta.x, 300 + next * 220);
 
-                m_RequestList.Add(go);
+                m_CardList.Add(go);
                 ++next;
             }
         }
@@ -75,7 +75,7 @@ public class UIPanelAchievement : MonoBehaviour
                 go.GetComponent<UIAchievement>().SetQuest(questManager.m_QuestList[i]);
                 m_Root.sizeDelta = new Vector2(m_Root.sizeDelta.x, 300 + next * 220);
 
-                m_RequestList.Add(go);
+                m_CardList.Add(go);
                 ++next;
             }
         }
@@ -93,7 +93,7 @@ public class UIPanelAchievement : MonoBehaviour
                 go.GetComponent<UIAchievement>().SetQuest(questManager.m_QuestList[i]);
                 m_Root.sizeDelta = new Vector2(m_Root.sizeDelta.x, 300 + next * 220);
 
-                m_RequestList.Add(go);
+                m_CardList.Add(go);
                 ++next;
             }
         }
@@ -103,14 +103,14 @@ public class UIPanelAchievement : MonoBehaviour
     {
         // Once cards exist they are updated in place. RefreshQuestList builds cards only when the
         // list is empty.
-        if(m_RequestList.Count > 0)
+        if(m_CardList.Count > 0)
         {
             QuestManager questManager = ProfileManager.Instance.questManager;
 
             int size = questManager.m_QuestList.Count;
             for(int i = 0; i < size; ++i)
             {
-                m_RequestList[i].GetComponent<UIAchievement>().Refresh();
+                m_CardList[i].GetComponent<UIAchievement>().Refresh();
             }
         }
         else

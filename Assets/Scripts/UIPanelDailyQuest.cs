@@ -10,7 +10,7 @@ public class UIPanelDailyQuest : MonoBehaviour
 
     public RectTransform m_Root;
 
-    List<GameObject> m_RequestList = new List<GameObject>();
+    List<GameObject> m_CardList = new List<GameObject>();
 
     // Use this for initialization
     void Start()
@@ -48,7 +48,7 @@ public class UIPanelDailyQuest : MonoBehaviour
             go.GetComponent<UIQuest>().SetQuest(questManager.m_QuestList[i]);
             m_Root.sizeDelta = new Vector2(m_Root.sizeDelta.x, 300 + i * 180);
 
-            m_RequestList.Add(go);
+            m_CardList.Add(go);
         }
     }
 }
