@@ -25,7 +25,7 @@ public class UIPanelMessage : MonoBehaviour {
 
         EventManager.StartListening("FBMessageUpdated", OnFBMessageUdpated);
 
-        CreateInGameFriendList();
+        CreateRequestList();
     }
 	
 	// Update is called once per frame
@@ -35,10 +35,10 @@ public class UIPanelMessage : MonoBehaviour {
 
     public void Refresh()
     {
-        CreateInGameFriendList();
+        CreateRequestList();
     }
 
-    void CreateInGameFriendList()
+    void CreateRequestList()
     {
         // Clear all first.
         for(int i = 0; i < m_RequestList.Count; ++i)
@@ -143,6 +143,6 @@ public class UIPanelMessage : MonoBehaviour {
 
     public void OnFBMessageUdpated()
     {
-        CreateInGameFriendList();
+        CreateRequestList();
     }
 }
