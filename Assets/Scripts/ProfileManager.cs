@@ -311,9 +311,9 @@ public class ProfileManager : MonoBehaviour {
 			fr.id = (string)friend ["id"];
 			fr.level = -1;
 
-			var re = (Dictionary<string, object>)friend ["picture"];
-			var newRe = (Dictionary<string, object>)re ["data"];
-			fr.pic_url = (string)newRe ["url"];
+			var picture = (Dictionary<string, object>)friend ["picture"];
+			var pictureData = (Dictionary<string, object>)picture ["data"];
+			fr.pic_url = (string)pictureData ["url"];
 			AddOrUpdateFriend (fr);
 
 			Debug.Log ("Friend: " + fr.name + " " + fr.id);
@@ -633,18 +633,18 @@ public class ProfileManager : MonoBehaviour {
 		EventManager.TriggerEvent ("AchievementChange");
 	}
 
-	private void AddOrUpdateRequest(Request fr)
+	private void AddOrUpdateRequest(Request rq)
 	{
 		bool found = false;
 		for (int i = 0; i < m_RequestList.Count; i++) {
-			if (m_RequestList[i].from.Equals (fr.from) && m_RequestList[i].data.Equals(fr.data)) {
+			if (m_RequestList[i].from.Equals (rq.from) && m_RequestList[i].data.Equals(rq.data)) {
 				found = true;
 				break;
 			}
 		}
 
 		if (!found) {
-			m_RequestList.Add (fr);
+			m_RequestList.Add (rq);
 		}
 	}
 
