@@ -20,17 +20,17 @@ public class UILivesBar : MonoBehaviour {
 	{
 		// Polled every frame; each label is written only when its string changes, and the add
 		// button shows unless the timer text is exactly "FULL".
-		string s = GameManager.Instance.GetCurrentLives();
-		string t = GameManager.Instance.GetTimeToNextLive();
-		if (s != m_UITextLives.text) {
-		  m_UITextLives.text = s;
+		string lives = GameManager.Instance.GetCurrentLives();
+		string timer = GameManager.Instance.GetTimeToNextLive();
+		if (lives != m_UITextLives.text) {
+		  m_UITextLives.text = lives;
 		}
 
-		if (t != m_UITextTimer.text) {
-		  m_UITextTimer.text = t;
+		if (timer != m_UITextTimer.text) {
+		  m_UITextTimer.text = timer;
 		}
 
-		if (string.Compare(t, "FULL") == 0) {
+		if (string.Compare(timer, "FULL") == 0) {
 		   m_ButtonAdd.gameObject.SetActive(false);
 		} else {
 			m_ButtonAdd.gameObject.SetActive(true);
