@@ -59,13 +59,13 @@ public class MyImageLoader : MonoBehaviour {
             }
         }
 
-        TextAsset loadImage = Resources.Load<TextAsset>("Textures/" + path);
+        TextAsset imageAsset = Resources.Load<TextAsset>("Textures/" + path);
 
-        if (loadImage != null)
+        if (imageAsset != null)
         {
             // LoadImage replaces the 0x0 size with the decoded image's size.
             Texture2D tex = new Texture2D(0, 0, TextureFormat.RGBA32, false);
-            tex.LoadImage(loadImage.bytes);
+            tex.LoadImage(imageAsset.bytes);
             tex.name = path;
 
             ExternalTexture eText = new ExternalTexture();
