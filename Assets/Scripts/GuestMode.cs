@@ -288,11 +288,11 @@ public class GuestMode : MonoBehaviour {
 	{
 		for (int i = 0; i < m_Orders.Length; ++i) {
 			if (!m_Orders [i].IsCompleted ()) {
-				if (m_Orders [i].GetType () == TileType.COLOR) {
+				if (m_Orders [i].GetTileType () == TileType.COLOR) {
 					type.Add (m_Orders [i].GetColor ());
-				} else if (m_Orders [i].GetType () == TileType.CHOCOLATE) {
+				} else if (m_Orders [i].GetTileType () == TileType.CHOCOLATE) {
 					type.Add (6);
-				} else if (m_Orders [i].GetType () == TileType.CREAMCAKE_3) {
+				} else if (m_Orders [i].GetTileType () == TileType.CREAMCAKE_3) {
 					type.Add (7);
 				}
 				amount.Add (m_Orders [i].GetQuantity ());

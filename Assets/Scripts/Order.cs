@@ -49,7 +49,7 @@ public class Order : MonoBehaviour {
 		return m_Quantity;
 	}
 
-	public new TileType GetType() {
+	public TileType GetTileType() {
 		return m_Type;
 	}
 
