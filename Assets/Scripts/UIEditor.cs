@@ -222,38 +222,38 @@ public class UIEditor : MonoBehaviour {
 	/// </summary>
 	public void FixScore()
 	{
-		for (int i = 1; i <= 100; i++) {
+		for (int i = 1; i <= GlobalConfig.MAX_LEVEL; i++) {
 			LevelInfo info = LevelInfo.GetLevelInfo(i);
 
 			// Star 1 is the score for exactly meeting the goal. For example, order quantities 5
 			// and 7 give 12 * ScoreConfig.ORDER.
-			int no_order = 0;
+			int goalScore = 0;
 			if (info.m_LevelTarget.m_TargetType == LevelTargetType.ORDER) {
 				for(int j = 0; j < info.m_LevelTarget.m_Quantity.Count; j++)
 				{
-					no_order += info.m_LevelTarget.m_Quantity[j];
+					goalScore += info.m_LevelTarget.m_Quantity[j];
 				}
-				no_order *= ScoreConfig.ORDER;
+				goalScore *= ScoreConfig.ORDER;
 			}
 			else if(info.m_LevelTarget.m_TargetType == LevelTargetType.COOKIE)
 			{
-				no_order += info.m_LevelTarget.m_Cookie * ScoreConfig.COOKIE;
+				goalScore += info.m_LevelTarget.m_Cookie * ScoreConfig.COOKIE;
 			}
 			else if(info.m_LevelTarget.m_TargetType == LevelTargetType.ICE_CREAM)
 			{
-				no_order += info.m_LevelTarget.m_IceCream * ScoreConfig.FISH;
+				goalScore += info.m_LevelTarget.m_IceCream * ScoreConfig.FISH;
 			}
 			else if(info.m_LevelTarget.m_TargetType == LevelTargetType.BOSS)
 			{
-				no_order += info.m_LevelTarget.m_Fairies * ScoreConfig.FAIRY;
+				goalScore += info.m_LevelTarget.m_Fairies * ScoreConfig.FAIRY;
 			}
 
-			info.m_LevelTarget.m_Star1 = no_order;
+			info.m_LevelTarget.m_Star1 = goalScore;
 			// The factors are random, so each run gives new values. With a base of 1000, star 2
 			// lands between 3000 and 4000 and star 3 between 8000 and 10000, and the cast
 			// truncates.
-			info.m_LevelTarget.m_Star2 = (int)(no_order * Random.Range (3.0f, 4.0f));
-			info.m_LevelTarget.m_Star3 = (int)(no_order * Random.Range (8.0f, 10.0f));
+			info.m_LevelTarget.m_Star2 = (int)(goalScore * Random.Range (3.0f, 4.0f));
+			info.m_LevelTarget.m_Star3 = (int)(goalScore * Random.Range (8.0f, 10.0f));
 
 			info.Save ("Assets/Resources/level/" + i + ".json");
 		}
