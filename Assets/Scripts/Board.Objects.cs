@@ -1006,7 +1006,7 @@ public partial class Board : MonoBehaviour {
 
                     go.GetComponent<Tile>().SetTile(TileType.COLOR, color);
 
-                    m_CellMat[bp.row, bp.col].GetComponent<Cell>().m_Tile = go.GetComponent<Tile>();
+                    m_CellMat[bp.row, bp.col].m_Tile = go.GetComponent<Tile>();
 
                     go.GetComponent<Tile>().AddRoute(m_CellMat[bp.row, bp.col].transform.position + new Vector3(0, 0, -0.5f));
 

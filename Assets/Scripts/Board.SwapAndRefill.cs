@@ -505,7 +505,7 @@ public partial class Board : MonoBehaviour
                     tile.transform.position = m_CellMat[i, j].transform.position + new Vector3(0, 0, -0.5f) + new Vector3(0, m_CellSize * (padCount[j] + 1), 0);
                     tile.GetComponent<Tile>().m_CellOwner = m_CellMat[i, j];
                     tile.GetComponent<Tile>().SetTile(type, color);
-                    m_CellMat[i, j].GetComponent<Cell>().m_Tile = tile.GetComponent<Tile>();
+                    m_CellMat[i, j].m_Tile = tile.GetComponent<Tile>();
 
                     bool tileFound = false;
 
