@@ -980,7 +980,8 @@ public partial class Board : MonoBehaviour {
 				if (!needNotSelected)
 				{
 					count++;
-					// m_Column.row moves to the topmost cell, so the run is m_Column.row to m_Column.row+count-1.
+					// m_Column.row moves to the topmost cell, so the run is m_Column.row to
+					// m_Column.row+count-1.
 					m_Column.row = m;
 				}
 				else

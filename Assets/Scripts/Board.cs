@@ -588,9 +588,8 @@ public partial class Board : MonoBehaviour {
 
         m_CellMat = new Cell[m_Height, m_Width];
 
-        // colMin and colMax track the column span and rowMin and rowMax the row span
-        // of all cells that are not invalid. The minimums start at 9, so the span is exact only
-        // while those indices stay at or below 9.
+        // The column and row spans of all cells that are not invalid. The minimums start at 9, so
+        // the span is exact only while those indices stay at or below 9.
         int colMax = 0;
         int colMin = 9;
         int rowMin = 9;
